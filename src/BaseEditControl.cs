@@ -8,7 +8,7 @@ namespace torneTec.Visualization.PropertyGrid
 	/// Base for the floating controls that edit a cell value. Escape and Enter end the edit through
 	/// Core, and losing focus is reported to Core.
 	/// </summary>
-	internal abstract class BaseEditControl : System.Windows.Forms.Control
+	internal abstract partial class BaseEditControl : System.Windows.Forms.Control
 	{
 		private Core m_Core;
 		private BasePropertyHolder m_propertyHolder;

@@ -4,21 +4,21 @@ using System.Collections.Generic;
 
 namespace torneTec.Visualization.PropertyGrid {
     /// <summary>
-    /// Used for registering interested <c>PropertyContainer</c>'s.
+    /// Used for registering interested <c>BasePropertyHolder</c>'s.
     /// </summary>
-    internal class DependencyMasterCollector : IEnumerable<PropertyContainer>, IDisposable {
+    internal class DependencyMasterCollector : IEnumerable<BasePropertyHolder>, IDisposable {
 
-        #region IEnumerable<PropertyContainer> Members
+        #region IEnumerable<BasePropertyHolder> Members
 
         /// <summary>
         /// Enumerates the live list, so adding or removing bindings during enumeration throws.
         /// </summary>
-        public IEnumerator<PropertyContainer> GetEnumerator() {
+        public IEnumerator<BasePropertyHolder> GetEnumerator() {
             
             return m_Bindings.GetEnumerator();
         }
 
-        private readonly List<PropertyContainer> m_Bindings = new List<PropertyContainer>();
+        private readonly List<BasePropertyHolder> m_Bindings = new List<BasePropertyHolder>();
 
         IEnumerator IEnumerable.GetEnumerator() {
             return GetEnumerator();
@@ -27,9 +27,9 @@ namespace torneTec.Visualization.PropertyGrid {
         #endregion
 
         /// <summary>
-        /// Provides access to an interested <c>PropertyContainer</c>.
+        /// Provides access to an interested <c>BasePropertyHolder</c>.
         /// </summary>
-        public PropertyContainer this[int index] {
+        public BasePropertyHolder this[int index] {
             get { return m_Bindings[index]; }
         }
 
@@ -43,7 +43,7 @@ namespace torneTec.Visualization.PropertyGrid {
         /// <summary>
         /// Removes an interested instance from this collector.
         /// </summary>
-        public void RemoveBinding(PropertyContainer property) {
+        public void RemoveBinding(BasePropertyHolder property) {
             // Removes one occurrence; a container registered twice stays registered once.
             m_Bindings.Remove(property);
         }
@@ -51,7 +51,7 @@ namespace torneTec.Visualization.PropertyGrid {
         /// <summary>
         /// Registers a new dependencie.
         /// </summary>
-        public void SetBinding(PropertyContainer property) {
+        public void SetBinding(BasePropertyHolder property) {
             // Duplicates are not checked, so the same container can be added more than once.
             m_Bindings.Add(property);
         }

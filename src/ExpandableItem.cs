@@ -1,4 +1,3 @@
-using torneTec.Common.DataSource;
 using System;
 using System.Drawing;
 using System.Windows.Forms;

@@ -19,7 +19,7 @@ namespace torneTec.Visualization.PropertyGrid
 		/// <summary>
 		/// The table.
 		/// </summary>
-		private readonly TableView m_Table;
+		private readonly Table m_Table;
 
 		/// <summary>
 		/// This gets fired every time a sperator movement is finished.
@@ -45,7 +45,7 @@ namespace torneTec.Visualization.PropertyGrid
 		/// Initializes a new instance of the <see cref="SeperatorRegion"/> class. 
 		/// </summary>
 		/// <param name="seperatorCount">The seperator count.</param>
-		public SeperatorRegion(int seperatorCount, TableView table)
+		public SeperatorRegion(int seperatorCount, Table table)
 		{
 			this.m_SeperatorAnchors = new int[seperatorCount];
 			this.m_Table = table;
@@ -215,7 +215,7 @@ namespace torneTec.Visualization.PropertyGrid
 		/// Gets the table.
 		/// </summary>
 		/// <value>The table.</value>
-		public TableView Table
+		public Table Table
 		{
 			get
 			{
@@ -231,7 +231,7 @@ namespace torneTec.Visualization.PropertyGrid
 		{
 			get
 			{
-				return this.m_Table.IsVisible;
+				return this.m_Table.Visible;
 			}
 		}
 

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Drawing.Design;
 using System;
 
-using torneTec.Runtime.InterApp;
 
 namespace torneTec.Visualization.PropertyGrid
 {

@@ -6,25 +6,10 @@ namespace torneTec.Visualization.PropertyGrid
     /// <summary>
     /// Cell that shows a property value; the hit test covers only its own bounds.
     /// </summary>
-    internal abstract class ValueItem : ValueBaseItem
+    internal abstract partial class ValueItem
     {
         private bool m_HasPanel;
         private bool m_IsSubClassed;
-
-        // Methods
-
-        public ValueItem()
-        {
-        }
-
-        public override IGridItem QueryHitPoint(int x, int y)
-        {
-            if (this.Bounds.Contains(x, y))
-            {
-                return this;
-            }
-            return null;
-        }
 
         // Properties
 

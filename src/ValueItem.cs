@@ -8,7 +8,7 @@ namespace torneTec.Visualization.PropertyGrid
 	/// Value cell of a grid row. It draws the value, routes mouse and key input, and holds at most
 	/// one edit control, which points back to it through OwningValueItem.
 	/// </summary>
-	internal abstract class ValueItem : IGridItem, IDisposable, ISupportPropertyAccess
+	internal abstract partial class ValueItem : IGridItem, IDisposable, ISupportPropertyAccess
 	{
 		#region Private members
 

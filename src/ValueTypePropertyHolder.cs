@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Reflection;
-using torneTec.Visualization.PropertyGrid.UITypeEditors;
 
 namespace torneTec.Visualization.PropertyGrid
 {

@@ -8,7 +8,7 @@ using System.Windows.Forms.VisualStyles;
 
 namespace torneTec.Visualization.PropertyGrid
 {
-    internal static class XGridRenderer
+    public static partial class XGridRenderer
     {
         public static void DrawLeftBorder(Graphics g, Rectangle r)
         {

@@ -10,7 +10,7 @@ namespace torneTec.Visualization.PropertyGrid
     /// Static text helpers over TextRenderer (GDI text), so cell text matches the metrics of
     /// standard Windows Forms controls.
     /// </summary>
-    public sealed class XGridRenderer
+    public static partial class XGridRenderer
     {
         public static void DrawString(Graphics g, Rectangle r, string text, Color foreColor, Color backColor)
         {

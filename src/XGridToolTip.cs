@@ -10,6 +10,8 @@ namespace torneTec.Visualization.PropertyGrid
 	internal sealed class XGridToolTip
 	{
 		private ToolTip	m_ToolTip;
+		private System.Threading.Timer	m_Timer;
+		private Control	m_Control;
 
 		/// <summary>
 		/// Last point and text are static, so they are shared by every tooltip instance in the
@@ -25,8 +27,18 @@ namespace torneTec.Visualization.PropertyGrid
 			m_ToolTip.UseFading = false;
 		}
 
+		/// <summary>
+		/// Shows the caption after the tooltip's initial delay, unless another tooltip was set or
+		/// all were removed meanwhile. A null caption counts as empty and shows nothing.
+		/// </summary>
 		internal void SetToolTip (Control control, string caption, Point point)
 		{
+			s_Point = point;
+			s_Text = caption ?? String.Empty;
+			m_Control = control;
+			if (m_Timer != null)
+				m_Timer.Dispose ();
+			m_Timer = new System.Threading.Timer (ShowToolTip, new object[] { s_Text, control, point }, m_ToolTip.InitialDelay, System.Threading.Timeout.Infinite);
 		}
 
         private delegate void ShowToolTipHandler (string text, IWin32Window window, Point point);
@@ -59,8 +71,14 @@ namespace torneTec.Visualization.PropertyGrid
 			}
 		}
 
+		/// <summary>
+		/// Hides the shown tooltip too: under Mono RemoveAll leaves a tooltip shown by Show up.
+		/// </summary>
 		internal void RemoveAll ()
 		{
+			s_Text = String.Empty;
+			if (m_Control != null)
+				m_ToolTip.Hide (m_Control);
 			m_ToolTip.RemoveAll ();
 		}
 	}
