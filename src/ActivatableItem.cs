@@ -176,15 +176,15 @@ namespace torneTec.Visualization.PropertyGrid
 
                 return isActive;
             }
-            // Writes the value to every selected object, then recomputes the tri-state directly
-            // instead of relying on the objects' change events. The cast result is not checked for
-            // null.
+            // Writes the value to every selected IActivatable object, then recomputes the
+            // tri-state directly instead of relying on the objects' change events.
             set
             {
                 foreach (object obj in Core.SelectedObjects)
                 {
                     IActivatable activatable = obj as IActivatable;
-                    activatable.IsActive = value;
+                    if (activatable != null)
+                        activatable.IsActive = value;
                 }
 
                 OnActiveStateChanged(this, new ActiveStateChangedEventArgs(value));

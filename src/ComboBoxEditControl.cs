@@ -57,8 +57,8 @@ namespace torneTec.Visualization.PropertyGrid
 
         protected override void OnParentChanged(EventArgs e)
         {
-            // On detaching, the dropdown is closed, the handlers are removed and focus returns to
-            // the grid.
+            // On detaching, the dropdown is closed and the handlers are removed; Core.RemoveControl
+            // then gives the focus back to the grid.
             if (Parent == null)
             {
                 if (m_ComboBox != null)
@@ -68,7 +68,6 @@ namespace torneTec.Visualization.PropertyGrid
                     ComboBox.KeyDown -= new KeyEventHandler(ComboBox_KeyDown);
                     ComboBox.DrawItem -= new DrawItemEventHandler(ComboBox_DrawItem);
                     ComboBox.MouseEnter -= new EventHandler(ComboBox_MouseEnter);
-                    Core.Focus();
                 }                
             }
 

@@ -624,6 +624,12 @@ namespace torneTec.Visualization.PropertyGrid
 			{
 				m_Scrollbar.Value = Math.Max(m_Scrollbar.Minimum, Math.Min(value, m_Scrollbar.Maximum));
 				UpdateScrollPosition();
+				// The rows moved under a resting pointer: leave the item it was over, so its tooltip goes.
+				if (m_HoverItem != null)
+				{
+					m_HoverItem.OnMouseLeave(EventArgs.Empty);
+					m_HoverItem = null;
+				}
 			}
 		}
 

@@ -30,6 +30,8 @@ namespace torneTec.Visualization.PropertyGrid
                 }
                 base.Controls.Add(this.m_CustomControl);
                 this.m_CustomControl.Dock = DockStyle.Fill;
+                // The hosted control has the focus, so its keys go to this panel: Escape and Enter close the cell.
+                this.m_CustomControl.KeyDown += (sender, e) => this.OnKeyDown(e);
             }
         }
 

@@ -26,6 +26,7 @@ namespace torneTec.Visualization.PropertyGrid
 		public DoubleSpinButtonEditControl(Core core, BasePropertyHolder holder) : base( core, holder )
 		{
 			m_Holder = holder;
+			SetStyle(ControlStyles.Selectable, false);
 			if(holder.IncrementInfo != null)
 			{
 				holder.IncrementInfo.IncrementInfoChanged += new IncrementInfoEventHandler(IncrementInfo_IncrementInfoChanged);

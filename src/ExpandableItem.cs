@@ -352,10 +352,9 @@ namespace torneTec.Visualization.PropertyGrid
             base.OnMouseClick(e);
             
 			this.Core.SelectItem(this);
-			// The glyph rectangle is in content coordinates, so the mouse Y is shifted by the
-			// scroll offset. A position of (-1,-1) counts as a toggle request that does not come
-			// from a real mouse position.
-			if (m_ExpandableButtonBound.Contains(e.X, e.Y + Core.VerticalScrollOffset) || (e.X == -1 && e.Y == -1))
+			// The glyph rectangle is in client coordinates, like the mouse position. A position of
+			// (-1,-1) counts as a toggle request that does not come from a real mouse position.
+			if (m_ExpandableButtonBound.Contains(e.X, e.Y) || (e.X == -1 && e.Y == -1))
 			{
                 if (IsExpanded)
                 {

@@ -32,5 +32,15 @@ namespace torneTec.Visualization.PropertyGrid
 		/// Gets or sets a value indicating whether the cell receives all mouse input.
 		/// </summary>
 		bool Capture { get; set; }
+
+		/// <summary>
+		/// Gets the bounds of the cell in client coordinates of the grid.
+		/// </summary>
+		Rectangle Bounds { get; }
+
+		/// <summary>
+		/// Gets the property shown by the cell.
+		/// </summary>
+		IPropertyHolder PropertyHolder { get; }
 	}
 }

@@ -5,5 +5,9 @@ namespace torneTec.Visualization.PropertyGrid
 	/// </summary>
 	public interface IPropertyHolder
 	{
+		/// <summary>
+		/// Gets or sets the value of the property on the edited objects; null when they differ.
+		/// </summary>
+		object Value { get; set; }
 	}
 }

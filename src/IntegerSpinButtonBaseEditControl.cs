@@ -69,6 +69,7 @@ namespace torneTec.Visualization.PropertyGrid
             // The holder is stored before the read-only test because the derived class reads it
             // back through Property.
             m_Holder = holder;
+            SetStyle(ControlStyles.Selectable, false);
             if (m_Holder.IsReadOnly == false)
             {
                 m_ValueBox = new TextBoxEditControlCell();
@@ -530,11 +531,11 @@ namespace torneTec.Visualization.PropertyGrid
                             if (PropertyHolder.RangeCheck != null)
                             {
                                 int correctedValue = 0;
-                                // A range result that parses as int is stored as a boxed int, not
-                                // as the property's own type.
+                                // A range result that parses as int is stored in the property's own
+                                // type, as CheckRange returns it.
                                 if (int.TryParse(PropertyHolder.CheckRange(objectToSet).ToString(), out correctedValue))
                                 {
-                                    PropertyHolder.Value = correctedValue;
+                                    PropertyHolder.Value = PropertyHolder.CheckRange(objectToSet);
                                 }
                                 else
                                 {

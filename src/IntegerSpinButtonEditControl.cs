@@ -217,7 +217,15 @@ namespace torneTec.Visualization.PropertyGrid
         {
             try
             {
-                return base.ParseText(text);
+                decimal value = base.ParseText(text);
+                switch (this.TypeCode)
+                {
+                    case TypeCode.SByte: return UIntToInt(value, 8);
+                    case TypeCode.Int16: return UIntToInt(value, 16);
+                    case TypeCode.Int32: return UIntToInt(value, 32);
+                    case TypeCode.Int64: return UIntToInt(value, 64);
+                }
+                return value;
             }
             catch (ApplicationException)
             {

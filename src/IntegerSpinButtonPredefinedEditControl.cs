@@ -139,7 +139,10 @@ namespace torneTec.Visualization.PropertyGrid
 		protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)
 		{
 			base.OnPaint (e);
-			ComboBoxRenderer.DrawDropDownButton(e.Graphics, m_ComboBoxRectangle,m_ComboBoxState);
+			if (ComboBoxRenderer.IsSupported)
+				ComboBoxRenderer.DrawDropDownButton(e.Graphics, m_ComboBoxRectangle,m_ComboBoxState);
+			else
+				ControlPaint.DrawComboButton(e.Graphics, m_ComboBoxRectangle, ButtonState.Normal);
 			Rectangle rec = new Rectangle(0, 0, this.ClientRectangle.Width, this.ClientRectangle.Height);
 			ControlPaint.DrawBorder(e.Graphics, rec, SystemColors.ControlText, ButtonBorderStyle.Dashed);
 		}

@@ -144,7 +144,7 @@ namespace torneTec.Visualization.PropertyGrid
                             // Each cell is clipped to its own bounds while drawing so its content
                             // cannot spill into the next column. The graphics state is saved and
                             // restored around this.
-                            if (cell.Property != null && Property.IsValid)
+                            if (cell.Property != null && cell.Property.IsValid)
                             {
                                 GraphicsState state = e.Graphics.Save();
                                 e.Graphics.SetClip(cell.Bounds);

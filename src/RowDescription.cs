@@ -77,9 +77,9 @@ namespace torneTec.Visualization.PropertyGrid
             }
 
 
-            // Text is shifted 15 pixels right and moved up by the vertical scroll offset; the
-            // width gives up one cell height, plus 12 more pixels when a remove icon is shown.
-            Rectangle textBound = new Rectangle(this.Bounds.X + 15, Bounds.Y - this.Core.VerticalScrollOffset, Bounds.Width - this.Core.CellHeight, Bounds.Height);
+            // Text is shifted 15 pixels right; the width gives up one cell height, plus 12 more
+            // pixels when a remove icon is shown.
+            Rectangle textBound = new Rectangle(this.Bounds.X + 15, Bounds.Y, Bounds.Width - this.Core.CellHeight, Bounds.Height);
             if (this.HasRemoveIcon)
                 textBound.Width -= 12;
 
@@ -154,9 +154,9 @@ namespace torneTec.Visualization.PropertyGrid
         {
             base.OnMouseDown(e);
 
-            // The icon bound is in content coordinates, so the scroll offset is added to the mouse
-            // Y; this check is skipped when the table property forbids removal.
-            if (this.RemoveIconBound.Contains(e.X, e.Y + Core.VerticalScrollOffset) == true && this.OwningRow.OwningTable.Property.IsRemovePossible == true)
+            // The icon bound is in client coordinates, like the mouse position; this check is
+            // skipped when the table property forbids removal.
+            if (this.RemoveIconBound.Contains(e.X, e.Y) == true && this.OwningRow.OwningTable.Property.IsRemovePossible == true)
             {
                 int index = this.OwningRow.Index;
                 Table table = this.OwningRow.OwningItem as Table;
@@ -173,7 +173,7 @@ namespace torneTec.Visualization.PropertyGrid
 
         public override void OnMouseMove(MouseEventArgs e)
         {
-            // This check does not add the scroll offset, unlike the one in OnMouseDown.
+            // Client coordinates, as in OnMouseDown.
             if (this.RemoveIconBound.Contains(e.X, e.Y) == true)
                 IsRemoveIconHot = true;
             else

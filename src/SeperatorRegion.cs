@@ -288,6 +288,10 @@ namespace torneTec.Visualization.PropertyGrid
 
 			for (int count = 0; count < this.m_SeperatorAnchors.Length; count++)
 			{
+				if (count == 1)
+				{
+					offset -= this.m_Table.HorizontalScrollOffset;
+				}
 				offset += this.m_SeperatorAnchors[count];
 				if (offset - 4 < x && offset + 4 > x)
 				{
@@ -316,11 +320,10 @@ namespace torneTec.Visualization.PropertyGrid
 		public void SetSeperatorPositionRelative(int index, int position)
 		{
 
-			// The value is compared against Table.Bounds.X before it is stored, so the stored
-			// relative width is never less than 16 plus the table's X.
-			if (position - this.Table.Bounds.X < 16)
+			// The stored relative width is never less than 16.
+			if (position < 16)
 			{
-				position = 16 + this.Table.Bounds.X;
+				position = 16;
 			}
 
 			// Any open edit control is closed before the columns move.

@@ -98,7 +98,7 @@ namespace torneTec.Visualization.PropertyGrid
             FirstTableHeaderCell dummyFirstHeaderCell = new FirstTableHeaderCell(this, Property.TableDisplayName, 0);
             dummyFirstHeaderCell.SortOrderID = int.MaxValue;
             this.HeaderCells.Add(dummyFirstHeaderCell);
-            Size textSize = TextRenderer.MeasureText(Property.DisplayName, Core.Font);
+            Size textSize = TextRenderer.MeasureText(Property.TableDisplayName, Core.Font);
             int defaultWidth = 0;
             // A configured row description width wins over the measured caption width; both get 60
             // pixels of padding, so a caption measuring 80 gives a width of 140.
@@ -139,7 +139,7 @@ namespace torneTec.Visualization.PropertyGrid
                     headerCell.SortOrderID = sortOrderIndex;
                     HeaderCells.Add(headerCell);
 
-                    Size tempSize = TextRenderer.MeasureText(pdesc.DisplayName, Core.Font);
+                    Size tempSize = TextRenderer.MeasureText(displayName, Core.Font);
                     int defWidth = Property.GetDefaultWidth(pdesc.Name);
                     // A default width of -1 means none is configured; the measured display name
                     // plus 4 pixels is used instead.

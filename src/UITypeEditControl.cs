@@ -288,7 +288,7 @@ namespace torneTec.Visualization.PropertyGrid
 			// Text without a string converter is left as it is; only repaint is requested.
 			if (PropertyHolder.Converter.CanConvertTo(typeof(string)) && m_TextBox != null)
 			{
-				m_TextBox.Text = GetDisplayString(PropertyHolder.Converter.ConvertTo(PropertyHolder.Value,typeof(string)) as string);
+				m_TextBox.Text = GetDisplayString(PropertyHolder.Converter.ConvertToString(PropertyHolder.Value));
 			}
 			//finally invalidate
 			this.Invalidate();
@@ -381,7 +381,7 @@ namespace torneTec.Visualization.PropertyGrid
 						// the assignment so it already shows the new value.
 						if (PropertyHolder.Converter.CanConvertTo(typeof(string)) && m_TextBox != null)
 						{
-							m_TextBox.Text = GetDisplayString(PropertyHolder.Converter.ConvertTo(val,typeof (string)) as string);
+							m_TextBox.Text = GetDisplayString(PropertyHolder.Converter.ConvertToString(val));
 						}
 						PropertyHolder.Value = val;
 					}

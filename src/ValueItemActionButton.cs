@@ -186,10 +186,11 @@ namespace torneTec.Visualization.PropertyGrid
 			base.OnKeyUp (e);
 			
 			// only when bool.
-			if (Property.Value is bool &&  !Property.IsReadOnlyByDependencies)
+			if ((e.KeyCode == Keys.Space || e.KeyCode == Keys.Return) && Property.Value is bool &&  !Property.IsReadOnlyByDependencies)
 			{
-				// Every key release toggles the value, whichever key it was.
+				// Releasing Space or Enter toggles the value, as the check box does on these keys.
 				Property.Value = !(bool)Property.Value;
+				Core.Invalidate(Bounds);
 			}
 		}
 

@@ -35,6 +35,16 @@ namespace torneTec.Visualization.PropertyGrid
             }
         }
 
+        public override void OnMouseDown(MouseEventArgs e)
+        {
+            base.OnMouseDown(e);
+            this.Core.AddControl(this);
+            if (this.EditControl != null)
+            {
+                this.EditControl.FocusedEditControl();
+            }
+        }
+
         // Properties
 
         public override bool NeedEditControl

@@ -192,6 +192,12 @@ namespace torneTec.Visualization.PropertyGrid
         // This should must be done before handle the event, to trigger a Recalculation
         // of the GridView.
         this.OwnDrawCell.OnMouseDown(e);
+        // AddControl opens an edit control only while the provider's NeedEditControl asks for one.
+        this.Core.AddControl(this);
+        if (this.EditControl != null)
+        {
+          this.EditControl.FocusedEditControl();
+        }
       }
     }
 
@@ -290,6 +296,14 @@ namespace torneTec.Visualization.PropertyGrid
         }
 
         return result;
+      }
+    }
+
+    IPropertyHolder IPropertyGridCell.PropertyHolder
+    {
+      get
+      {
+        return this.Property;
       }
     }
     #endregion

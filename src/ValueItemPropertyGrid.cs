@@ -35,6 +35,7 @@ namespace torneTec.Visualization.PropertyGrid
         private void OpenExternalPropertyGrid()
         {
             var externalGrid = (ExternalPropertyGridControl)Core.ParentGrid.CreateExternalPropertyGrid();
+            externalGrid.HelpRequest += EmbeddedGrid_HelpRequest;
             if (this.Property.ReflectedObjects.Length == 1)
             {
                 externalGrid.ConfigureSingleObject(this.Property.GetSingleValue(0), this.Core.UndoStack, this.Property.DisplayName);

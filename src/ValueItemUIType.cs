@@ -59,9 +59,8 @@ namespace torneTec.Visualization.PropertyGrid
 				if (Property.UITypeEditorPaintSupported)
 				{
                     Rectangle paintRectangle = Bounds;
-                    // The editor preview is painted in scrolled coordinates, so the vertical
-                    // scroll offset is added here; the text rectangles below use Bounds unchanged.
-                    paintRectangle.Y += Core.VerticalScrollOffset;
+                    // Bounds are already scrolled (Core lays items out at -VerticalScrollOffset),
+                    // so the editor preview uses them unchanged, like the text rectangles below.
 					r = DrawUIType(e.Graphics, paintRectangle);
 				}
 

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using torneTec.Visualization.PropertyGrid;
 
@@ -60,6 +61,27 @@ namespace PropertyGrid.Tests
 		public void Dispose()
 		{
 			Form.Dispose();
+		}
+	}
+
+	/// <summary>
+	/// Sets _NET_ACTIVE_WINDOW on the root window, as a window manager would; without it
+	/// SendKeys under Xvfb finds no active window and sends nothing.
+	/// </summary>
+	internal static class X11Active
+	{
+		[DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(IntPtr name);
+		[DllImport("libX11.so.6")] static extern IntPtr XDefaultRootWindow(IntPtr d);
+		[DllImport("libX11.so.6")] static extern IntPtr XInternAtom(IntPtr d, string name, bool onlyIfExists);
+		[DllImport("libX11.so.6")] static extern int XChangeProperty(IntPtr d, IntPtr w, IntPtr prop, IntPtr type, int format, int mode, ref IntPtr data, int n);
+		[DllImport("libX11.so.6")] static extern int XSync(IntPtr d, bool discard);
+		static IntPtr s_Display;
+
+		public static void Set(IntPtr window)
+		{
+			if (s_Display == IntPtr.Zero) s_Display = XOpenDisplay(IntPtr.Zero);
+			XChangeProperty(s_Display, XDefaultRootWindow(s_Display), XInternAtom(s_Display, "_NET_ACTIVE_WINDOW", false), (IntPtr)33, 32, 0, ref window, 1);
+			XSync(s_Display, false);
 		}
 	}
 }
