@@ -808,8 +808,12 @@ namespace torneTec.Visualization.PropertyGrid
 			{
 				BaseEditControl control = cell.EditControl;
 				m_CurrentActiveCell = null;
+				cell.EditControl = null;
 				if (control != null)
 				{
+					// Detached first, so that a refused value can reopen the cell; the control still
+					// knows its cell while it writes and is disposed.
+					control.OwningValueItem = cell;
 					if (writeValue && !control.IgnoreWriteValue)
 					{
 						m_PropertyChangeCounter++;
@@ -825,13 +829,12 @@ namespace torneTec.Visualization.PropertyGrid
 					this.Controls.Remove(control);
 					control.Dispose();
 				}
-				cell.EditControl = null;
 			}
 			finally
 			{
 				m_Removing = false;
 			}
-			if (m_PropertyChangeCounter == 0 && m_TableUpdateStorage.Count > 0)
+			if (m_PropertyChangeCounter == 0 && (writeValue || m_TableUpdateStorage.Count > 0))
 			{
 				List<TablePropertyHolder> tables = new List<TablePropertyHolder>(m_TableUpdateStorage);
 				m_TableUpdateStorage.Clear();
@@ -841,7 +844,10 @@ namespace torneTec.Visualization.PropertyGrid
 				}
 				Refresh();
 			}
-			this.Focus();
+			if (m_CurrentActiveCell == null)
+			{
+				this.Focus();
+			}
 			Invalidate();
 		}
 

@@ -366,6 +366,7 @@ namespace PropertyGrid.Tests
 				Assert.Equal("At most three letters.", message);
 				Assert.Equal(1, failed);
 				Assert.Equal("abc", obj.Name);
+				Assert.Same(name, host.Core.CurrentActiveCell);
 				TypeText(host, name, "xyz");
 				Assert.Equal("xyz", obj.Name);
 				Assert.Equal(1, failed);

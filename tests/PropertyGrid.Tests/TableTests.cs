@@ -208,14 +208,14 @@ namespace PropertyGrid.Tests
 		}
 
 		/// <summary>
-		/// Opens the cell's editor with a click and types the text into its box.
+		/// Opens the cell's editor with a click, types the text into its box and presses Enter.
 		/// </summary>
 		private static void Type(TestHost host, ValueItem cell, string text)
 		{
 			ClickIn(host, cell.Bounds);
 			TextBox box = cell.EditControl.Controls.OfType<TextBox>().First();
 			box.Text = text;
-			typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, new object[] { new KeyEventArgs(Keys.End) });
+			typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, new object[] { new KeyEventArgs(Keys.Return) });
 		}
 
 		/// <summary>
@@ -263,8 +263,10 @@ namespace PropertyGrid.Tests
 				host.Click(origin.Bounds.X + 8, origin.Bounds.Y + 8);
 				Assert.True(origin.IsExpanded);
 				Type(host, Find<SimpleItem>(origin, "X").ValueItem, "7");
-				ClickIn(host, origin.Description.Bounds);
 				Assert.Equal(new Point(7, 20), shapes.Origin);
+				Assert.Equal(7, Find<SimpleItem>(origin, "X").ValueItem.Property.Value);
+				Type(host, origin.ValueItem, "5, 6");
+				Assert.Equal(new object[] { 5, 6 }, origin.Childs.Cast<SimpleItem>().Select(i => i.ValueItem.Property.Value));
 
 				ExpandableItem location = Find<ExpandableItem>(nested, "Location");
 				Assert.False(location.IsExpanded);
@@ -272,7 +274,6 @@ namespace PropertyGrid.Tests
 				host.Key(Keys.Multiply);
 				Assert.True(location.IsExpanded);
 				Type(host, Find<SimpleItem>(location, "Y").ValueItem, "9");
-				ClickIn(host, nested.Description.Bounds);
 				Assert.Equal(new Point(1, 9), shapes.Nested.Location);
 
 				host.Grid.SelectedObject = new Other();
