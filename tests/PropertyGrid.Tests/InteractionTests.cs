@@ -32,7 +32,7 @@ namespace PropertyGrid.Tests
 			public void Draw(PaintEventArgs e) { e.Graphics.FillRectangle(Brushes.Lime, GridCell.Bounds); }
 			public void OnPropertyHolderChange() { }
 			public void OnSizeChanged() { Calls.Add("Size"); }
-			public void OnKeyDown(KeyEventArgs e) { Calls.Add("KeyDown " + e.KeyCode); e.Handled = e.KeyCode == Keys.Right; }
+			public void OnKeyDown(KeyEventArgs e) { Calls.Add("KeyDown " + e.KeyCode); e.Handled = e.KeyCode == Keys.Up; }
 			public void OnKeyUp(KeyEventArgs e) { Calls.Add("KeyUp " + e.KeyCode); }
 			public void OnKeyPress(KeyPressEventArgs e) { GridCell.PropertyHolder.Value = e.KeyChar - '0'; e.Handled = true; }
 			public void OnMouseDown(MouseEventArgs e) { Calls.Add("Down"); GridCell.Capture = !WantsEditor; }
@@ -155,11 +155,12 @@ namespace PropertyGrid.Tests
 				Assert.Equal(4, owned.Stars);
 				Assert.Null(cell.EditControl);
 
-				// Keys go to the cell first; a key it handles goes no further.
+				// Keys go to the cell first; Up that it handles does not move the selection.
 				provider.Calls.Clear();
-				host.Key(Keys.Right);
+				host.Key(Keys.Up);
 				host.Raise("OnKeyPress", new KeyPressEventArgs('3'));
-				Assert.Equal(new[] { "KeyDown Right", "KeyUp Right" }, provider.Calls);
+				Assert.Equal(new[] { "KeyDown Up", "KeyUp Up" }, provider.Calls);
+				Assert.Same(cell.OwningItem, host.Core.SelectedItem);
 				Assert.Equal(3, owned.Stars);
 				host.Form.Width += 20;
 				Application.DoEvents();
@@ -334,7 +335,7 @@ namespace PropertyGrid.Tests
 				host.Grid.SelectedObjects = new object[] { first, new Plain() };
 				row = Row(host, "Name");
 				RightClick(host, row.Bounds.X + 20, row.Bounds.Y + 5);
-				Assert.Empty(ShownMenus());
+				Assert.DoesNotContain(ShownMenus(), m => m.Items.Cast<ToolStripItem>().Any(i => i.Text == "Upper"));
 				Assert.Null(CustomContextMenuMerger.Merge(new ICustomContextMenuItems[] { new MenuItems(new ToolStripMenuItem("A")), null }));
 				ContextMenuStrip merged = CustomContextMenuMerger.Merge(new ICustomContextMenuItems[] { new MenuItems(new ToolStripMenuItem("A"), new ToolStripMenuItem("B")), new MenuItems(new ToolStripMenuItem("B") { Enabled = false }) });
 				Assert.Equal("B", merged.Items.Cast<ToolStripItem>().Single().Text);

@@ -135,7 +135,7 @@ namespace PropertyGrid.Tests
 			public bool IsRemovePossible { get { return false; } }
 
 			public event EventHandler AddStateChanged;
-			public event EventHandler RemoveStateChanged;
+			public event EventHandler RemoveStateChanged { add { } remove { } }
 
 			public object Item(int index) { return Items[index]; }
 
@@ -179,7 +179,7 @@ namespace PropertyGrid.Tests
 
 		private static Row Row(TestHost host, int index)
 		{
-			return (Row)Find<Table>(host.Core.RootItem, Table(host).Property.Name).Childs[index];
+			return (Row)Table(host).Childs[index];
 		}
 
 		private static Table Table(TestHost host)
