@@ -31,8 +31,13 @@ namespace torneTec.Visualization.PropertyGrid
                 base.Controls.Add(this.m_CustomControl);
                 this.m_CustomControl.Dock = DockStyle.Fill;
                 // The hosted control has the focus, so its keys go to this panel: Escape and Enter close the cell.
-                this.m_CustomControl.KeyDown += (sender, e) => this.OnKeyDown(e);
+                this.m_CustomControl.KeyDown += new KeyEventHandler(CustomControl_KeyDown);
             }
+        }
+
+        private void CustomControl_KeyDown(object sender, KeyEventArgs e)
+        {
+            this.OnKeyDown(e);
         }
 
         /// <summary>

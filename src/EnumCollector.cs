@@ -70,17 +70,6 @@ namespace torneTec.Visualization.PropertyGrid
                 return parsed != null ? GetDisplayStringByValue(parsed) : text;
             }
 
-            // Combined flags or an enum given as its underlying number.
-            if (m_IsEnum && (value.GetType() == m_PropertyType || value is IConvertible))
-            {
-                try
-                {
-                    return Enum.ToObject(m_PropertyType, value).ToString();
-                }
-                catch (ArgumentException)
-                {
-                }
-            }
             return value.ToString();
         }
 
@@ -96,20 +85,6 @@ namespace torneTec.Visualization.PropertyGrid
             if (index >= 0)
                 return m_Values[index];
 
-            if (m_IsEnum)
-            {
-                // Combined flags such as "Left, Top".
-                try
-                {
-                    return Enum.Parse(m_PropertyType, displayString);
-                }
-                catch (ArgumentException)
-                {
-                }
-                catch (OverflowException)
-                {
-                }
-            }
             return null;
         }
     }

@@ -142,7 +142,7 @@ namespace torneTec.Visualization.PropertyGrid
 			if (ComboBoxRenderer.IsSupported)
 				ComboBoxRenderer.DrawDropDownButton(e.Graphics, m_ComboBoxRectangle,m_ComboBoxState);
 			else
-				ControlPaint.DrawComboButton(e.Graphics, m_ComboBoxRectangle, ButtonState.Normal);
+				ControlPaint.DrawComboButton(e.Graphics, m_ComboBoxRectangle, m_ComboBoxState == System.Windows.Forms.VisualStyles.ComboBoxState.Disabled ? ButtonState.Inactive : ButtonState.Normal);
 			Rectangle rec = new Rectangle(0, 0, this.ClientRectangle.Width, this.ClientRectangle.Height);
 			ControlPaint.DrawBorder(e.Graphics, rec, SystemColors.ControlText, ButtonBorderStyle.Dashed);
 		}

@@ -35,11 +35,7 @@ namespace torneTec.Visualization.PropertyGrid
 		/// </summary>
 		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
 		{
-			m_EditorService = (provider == null) ? null : provider.GetService(typeof(IWindowsFormsEditorService)) as IWindowsFormsEditorService;
-			if (m_EditorService == null)
-			{
-				return null;
-			}
+			m_EditorService = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
 			m_Result = null;
 			using (m_ListBox = new ListBox())
 			{

@@ -19,19 +19,13 @@ namespace torneTec.Visualization.PropertyGrid
         public static List<PropertyDescriptorInfo> GetPropertiesFromConverter(ITypeDescriptorContext[] contexts, object[] values)
         {
             List<PropertyDescriptorInfo> result = new List<PropertyDescriptorInfo>();
-            if (values == null || values.Length == 0)
-                return result;
 
             PropertyDescriptorCollection[] properties = new PropertyDescriptorCollection[values.Length];
             for (int i = 0; i < values.Length; i++)
             {
                 if (values[i] == null)
                     return result;
-                ITypeDescriptorContext context = (contexts != null && i < contexts.Length) ? contexts[i] : null;
-                TypeConverter converter = (context != null && context.PropertyDescriptor != null)
-                    ? context.PropertyDescriptor.Converter
-                    : TypeDescriptor.GetConverter(values[i]);
-                properties[i] = converter.GetProperties(context, values[i]);
+                properties[i] = contexts[i].PropertyDescriptor.Converter.GetProperties(contexts[i], values[i]);
                 if (properties[i] == null)
                     return result;
             }
@@ -59,8 +53,6 @@ namespace torneTec.Visualization.PropertyGrid
         public static List<PropertyDescriptor> GetPropertiesFromTypes(Type[] types)
         {
             List<PropertyDescriptor> result = new List<PropertyDescriptor>();
-            if (types == null || types.Length == 0 || types[0] == null)
-                return result;
 
             foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(types[0]))
             {
@@ -83,8 +75,6 @@ namespace torneTec.Visualization.PropertyGrid
         public static Dictionary<string, Attribute> GetAttributeFromType(Type type, Type attributeType)
         {
             Dictionary<string, Attribute> result = new Dictionary<string, Attribute>();
-            if (type == null || attributeType == null)
-                return result;
 
             AddAttributes(type, attributeType, result);
             foreach (Type interfaceType in type.GetInterfaces())
@@ -98,19 +88,11 @@ namespace torneTec.Visualization.PropertyGrid
         /// Adds the properties declared in the interfaces of <paramref name="type"/> to
         /// <paramref name="descriptors"/>, by name. Existing entries are never overwritten.
         /// </summary>
-        /// <param name="propertyDescriptor">The descriptor of the property that holds the value;
-        /// its property type is used when <paramref name="type"/> is null.</param>
+        /// <param name="propertyDescriptor">The descriptor of the property that holds the value.</param>
         /// <param name="type">The type whose interfaces are searched.</param>
         /// <param name="descriptors">Receives the interface descriptors.</param>
         public static void GetPropertiesDeclaredInInterfaces(PropertyDescriptor propertyDescriptor, Type type, ref Dictionary<string, PropertyDescriptor> descriptors)
         {
-            if (descriptors == null)
-                descriptors = new Dictionary<string, PropertyDescriptor>();
-            if (type == null && propertyDescriptor != null)
-                type = propertyDescriptor.PropertyType;
-            if (type == null)
-                return;
-
             foreach (Type interfaceType in type.GetInterfaces())
             {
                 foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(interfaceType))

@@ -12,16 +12,6 @@ namespace torneTec.Visualization.PropertyGrid
 	public class SpinButtonIncrementAttribute : Attribute
 	{
 		/// <summary>
-		/// Initializes a new instance of the <see cref="SpinButtonIncrementAttribute"/> class without bounds.
-		/// </summary>
-		/// <param name="min">The smallest step.</param>
-		/// <param name="max">The largest step.</param>
-		public SpinButtonIncrementAttribute(object min, object max)
-			: this(min, max, null, null)
-		{
-		}
-
-		/// <summary>
 		/// Initializes a new instance of the <see cref="SpinButtonIncrementAttribute"/> class.
 		/// </summary>
 		/// <param name="min">The smallest step.</param>

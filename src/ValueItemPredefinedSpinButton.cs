@@ -60,13 +60,9 @@ namespace torneTec.Visualization.PropertyGrid
       this.m_ComboBoxRectangle = new Rectangle(Bounds.X+Bounds.Width-18,Bounds.Y,17,Bounds.Height);
 
       if(ComboBoxRenderer.IsSupported)
-      {
         ComboBoxRenderer.DrawDropDownButton(e.Graphics,this.m_ComboBoxRectangle,this.m_ComboBoxState);
-      }
       else
-      {
         ControlPaint.DrawComboButton(e.Graphics,this.m_ComboBoxRectangle,this.m_ComboBoxState == ComboBoxState.Disabled ? ButtonState.Inactive : ButtonState.Normal);
-      }
 
     }
 		

@@ -115,11 +115,6 @@ namespace torneTec.Visualization.PropertyGrid
 			get { return m_TypeFactory; }
 		}
 
-		internal Core Core
-		{
-			get { return m_Core; }
-		}
-
 		#endregion
 
 		#region Methods

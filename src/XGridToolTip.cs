@@ -29,12 +29,12 @@ namespace torneTec.Visualization.PropertyGrid
 
 		/// <summary>
 		/// Shows the caption after the tooltip's initial delay, unless another tooltip was set or
-		/// all were removed meanwhile. A null caption counts as empty and shows nothing.
+		/// all were removed meanwhile.
 		/// </summary>
 		internal void SetToolTip (Control control, string caption, Point point)
 		{
 			s_Point = point;
-			s_Text = caption ?? String.Empty;
+			s_Text = caption;
 			m_Control = control;
 			if (m_Timer != null)
 				m_Timer.Dispose ();

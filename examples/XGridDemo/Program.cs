@@ -18,7 +18,7 @@ namespace XGridDemo
 	/// <summary>
 	/// A small object to show in the grid.
 	/// </summary>
-	public partial class Sample
+	public class Sample
 	{
 		[Category("General"), Description("The name of the sample.")]
 		public string Name { get; set; } = "Sample";

@@ -45,15 +45,12 @@ namespace torneTec.Visualization.PropertyGrid.ContextMenu
             get
             {
                 Row selected = null;
-                if (m_Table != null)
+                // The last selected row wins, as the table decides the enabled entries.
+                foreach (GridBaseItem child in m_Table.Childs)
                 {
-                    // The last selected row wins, as the table decides the enabled entries.
-                    foreach (GridBaseItem child in m_Table.Childs)
-                    {
-                        Row row = child as Row;
-                        if (row != null && row.IsSelected)
-                            selected = row;
-                    }
+                    Row row = child as Row;
+                    if (row != null && row.IsSelected)
+                        selected = row;
                 }
                 return selected;
             }
@@ -61,8 +58,6 @@ namespace torneTec.Visualization.PropertyGrid.ContextMenu
 
         private void toolStripMenuItemAdd_Click(object sender, EventArgs e)
         {
-            if (m_Table == null)
-                return;
             m_Table.AddNewItem();
             // The new item is appended, so the last row is selected.
             if (m_Table.Childs.Count > 0)

@@ -5,7 +5,7 @@ namespace torneTec.Common.Utilities
 {
     /// <summary>
     /// Reads number text typed by the user: decimal in the current culture, or hexadecimal with a
-    /// 0x prefix (also accepted as Ox, as the callers' comments write it).
+    /// 0x prefix.
     /// </summary>
     public static class StringToNumberConverter
     {
@@ -19,7 +19,7 @@ namespace torneTec.Common.Utilities
                 return null;
             }
             text = text.Trim();
-            if (text.Length > 2 && (text[0] == '0' || text[0] == 'O' || text[0] == 'o') && (text[1] == 'x' || text[1] == 'X'))
+            if (text.Length > 2 && text[0] == '0' && (text[1] == 'x' || text[1] == 'X'))
             {
                 ulong hex;
                 if (ulong.TryParse(text.Substring(2), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out hex))

@@ -13,7 +13,6 @@
 typedef int GpStatus;
 typedef void GpGraphics;
 typedef void GpFont;
-typedef void GpFontFamily;
 typedef void GpBrush;
 typedef void GpStringFormat;
 typedef struct { float X, Y, Width, Height; } GpRectF;
@@ -26,7 +25,6 @@ GpStatus GdipCreateSolidFill(uint32_t argb, GpBrush **brush);
 GpStatus GdipDeleteBrush(GpBrush *brush);
 GpStatus GdipCreateStringFormat(int formatAttributes, uint16_t language, GpStringFormat **format);
 GpStatus GdipDeleteStringFormat(GpStringFormat *format);
-GpStatus GdipSetStringFormatAlign(GpStringFormat *format, int align);
 GpStatus GdipSetStringFormatLineAlign(GpStringFormat *format, int align);
 GpStatus GdipSetStringFormatHotkeyPrefix(GpStringFormat *format, int hotkeyPrefix);
 GpStatus GdipSetStringFormatTrimming(GpStringFormat *format, int trimming);
@@ -35,22 +33,13 @@ GpStatus GdipMeasureString(GpGraphics *graphics, const uint16_t *string, int len
 GpStatus GdipDrawString(GpGraphics *graphics, const uint16_t *string, int length, const GpFont *font,
     const GpRectF *layoutRect, const GpStringFormat *format, const GpBrush *brush);
 GpStatus GdipFillRectangle(GpGraphics *graphics, GpBrush *brush, float x, float y, float width, float height);
-GpStatus GdipGetGenericFontFamilySansSerif(GpFontFamily **family);
-GpStatus GdipCreateFont(const GpFontFamily *family, float emSize, int style, int unit, GpFont **font);
 
 /* DrawText flags; the grid passes DT_VCENTER | DT_SINGLELINE | DT_NOPREFIX | DT_EDITCONTROL. */
-#define DT_CENTER       0x0001
-#define DT_RIGHT        0x0002
 #define DT_VCENTER      0x0004
-#define DT_BOTTOM       0x0008
-#define DT_WORDBREAK    0x0010
 #define DT_SINGLELINE   0x0020
-#define DT_NOCLIP       0x0100
 #define DT_NOPREFIX     0x0800
-#define DT_END_ELLIPSIS 0x8000
 
 #define STRING_FORMAT_NO_WRAP 0x1000
-#define STRING_FORMAT_NO_CLIP 0x4000
 
 typedef struct
 {
@@ -118,7 +107,6 @@ void *SelectObject(void *hdc, void *font)
    then the text is drawn clipped to the rectangle. Returns the text height, or 0 on failure. */
 int DrawTextW(void *hdc, const uint16_t *text, int count, RECT *rect, unsigned int format)
 {
-    static GpFont *s_DefaultFont;
     DcState *state = StateOf(hdc);
     GpFont *font = state->font;
     GpStringFormat *stringFormat = 0;
@@ -130,32 +118,18 @@ int DrawTextW(void *hdc, const uint16_t *text, int count, RECT *rect, unsigned i
 
     if (text == 0 || rect == 0)
         return 0;
-    if (count < 0)
-        for (count = 0; text[count] != 0; count++) { }
-    if (font == 0)
-    {
-        if (s_DefaultFont == 0)
-        {
-            GpFontFamily *family = 0;
-            GdipGetGenericFontFamilySansSerif(&family);
-            GdipCreateFont(family, 8.25f, 0, 3 /* UnitPoint */, &s_DefaultFont);
-        }
-        font = s_DefaultFont;
-    }
 
     layout.X = (float)rect->left;
     layout.Y = (float)rect->top;
     layout.Width = (float)(rect->right - rect->left);
     layout.Height = (float)(rect->bottom - rect->top);
 
-    if (GdipCreateStringFormat(((format & DT_WORDBREAK) && !(format & DT_SINGLELINE) ? 0 : STRING_FORMAT_NO_WRAP) |
-            ((format & DT_NOCLIP) ? STRING_FORMAT_NO_CLIP : 0), 0, &stringFormat) != 0)
+    if (GdipCreateStringFormat(STRING_FORMAT_NO_WRAP, 0, &stringFormat) != 0)
         return 0;
-    GdipSetStringFormatAlign(stringFormat, (format & DT_CENTER) ? 1 : (format & DT_RIGHT) ? 2 : 0);
     /* Vertical placement applies to single lines only, as in GDI. */
-    GdipSetStringFormatLineAlign(stringFormat, !(format & DT_SINGLELINE) ? 0 : (format & DT_VCENTER) ? 1 : (format & DT_BOTTOM) ? 2 : 0);
+    GdipSetStringFormatLineAlign(stringFormat, ((format & DT_SINGLELINE) && (format & DT_VCENTER)) ? 1 : 0);
     GdipSetStringFormatHotkeyPrefix(stringFormat, (format & DT_NOPREFIX) ? 0 : 1);
-    GdipSetStringFormatTrimming(stringFormat, (format & DT_END_ELLIPSIS) ? 3 : 0);
+    GdipSetStringFormatTrimming(stringFormat, 0);
 
     if (GdipReleaseDC(hdc, hdc) != 0)
     {
@@ -164,15 +138,12 @@ int DrawTextW(void *hdc, const uint16_t *text, int count, RECT *rect, unsigned i
     }
     if (GdipMeasureString(hdc, text, count, font, &layout, stringFormat, &box, 0, 0) == 0)
     {
-        if (!(format & DT_NOCLIP))
-        {
-            right = box.X + box.Width < layout.X + layout.Width ? box.X + box.Width : layout.X + layout.Width;
-            bottom = box.Y + box.Height < layout.Y + layout.Height ? box.Y + box.Height : layout.Y + layout.Height;
-            box.X = box.X > layout.X ? box.X : layout.X;
-            box.Y = box.Y > layout.Y ? box.Y : layout.Y;
-            box.Width = right - box.X;
-            box.Height = bottom - box.Y;
-        }
+        right = box.X + box.Width < layout.X + layout.Width ? box.X + box.Width : layout.X + layout.Width;
+        bottom = box.Y + box.Height < layout.Y + layout.Height ? box.Y + box.Height : layout.Y + layout.Height;
+        box.X = box.X > layout.X ? box.X : layout.X;
+        box.Y = box.Y > layout.Y ? box.Y : layout.Y;
+        box.Width = right - box.X;
+        box.Height = bottom - box.Y;
         if (box.Width > 0 && box.Height > 0 && GdipCreateSolidFill(ColorRefToArgb(state->backColor), &brush) == 0)
         {
             GdipFillRectangle(hdc, brush, box.X, box.Y, box.Width, box.Height);

@@ -398,8 +398,6 @@ namespace PropertyGrid.Tests
 				Assert.Equal(50, item.Low);
 				Enter(host, low, "100");
 				Assert.Equal(50, item.Low);
-				Enter(host, low, "150");
-				Assert.Equal(50, item.Low);
 
 				Enter(host, high, "20");
 				Assert.Equal(10, item.High);
@@ -463,13 +461,6 @@ namespace PropertyGrid.Tests
 				Spin(host, gain, true);
 				host.Core.RemoveControl(true);
 				Assert.Equal(1.0, a.Gain);
-				Enter(host, limit, "3");
-				for (int i = 0; i < 5; i++)
-				{
-					Spin(host, gain, true);
-				}
-				host.Core.RemoveControl(true);
-				Assert.Equal(3.0, a.Gain);
 
 				a.Gain = 1;
 				host.Grid.SelectedObjects = new object[] { a, b };

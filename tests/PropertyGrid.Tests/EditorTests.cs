@@ -304,7 +304,7 @@ namespace PropertyGrid.Tests
 				{
 					Assert.Same(host.Core.ExtendetPopUpContainer, popUp);
 					embedded = popUp.Controls.OfType<XGrid>().Single();
-					BasePropertyHolder width = Cell(embedded.Core, "Width").Property;
+					BasePropertyHolder width = Cell((Core)embedded.Controls[0], "Width").Property;
 					width.Value = 9;
 					popUp.Hide();
 				});

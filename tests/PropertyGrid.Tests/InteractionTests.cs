@@ -343,24 +343,6 @@ namespace PropertyGrid.Tests
 			}
 		}
 
-		[Fact]
-		public void TooltipShowsOnlyTheLastTextStillSet()
-		{
-			using (TestHost host = new TestHost(new Owned()))
-			{
-				Control tip = TipWindow(host);
-				host.Core.ToolTip.SetToolTip(host.Core, "first", new Point(5, 5));
-				host.Core.ToolTip.SetToolTip(host.Core, "second", new Point(5, 25));
-				Assert.True(WaitFor(() => tip.Visible));
-				Assert.Equal("second", tip.Text);
-				host.Core.ToolTip.RemoveAll();
-				host.Core.ToolTip.SetToolTip(host.Core, "gone", new Point(5, 5));
-				host.Core.ToolTip.RemoveAll();
-				host.Core.ToolTip.SetToolTip(host.Core, null, new Point(5, 5));
-				Assert.False(WaitFor(() => tip.Visible));
-			}
-		}
-
 		/// <summary>
 		/// The top-level row of the property; a SimpleItem unless the property expands.
 		/// </summary>

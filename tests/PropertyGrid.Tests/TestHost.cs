@@ -28,7 +28,7 @@ namespace PropertyGrid.Tests
 
 		internal Core Core
 		{
-			get { return Grid.Core; }
+			get { return (Core)Grid.Controls[0]; }
 		}
 
 		public void Click(int x, int y)
