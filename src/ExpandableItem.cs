@@ -31,8 +31,14 @@ namespace torneTec.Visualization.PropertyGrid
 
 		public override void Update()
 		{
-			// Initialize all
+			// Initialize all, the holder's children included, over the value now set.
+			foreach (GridBaseItem item in Childs)
+			{
+				item.Dispose();
+			}
+			Property.IsInitialized = false;
 			Initialize();
+			Core.UpdateExtent();
 		}
 
         public bool IsInitailized

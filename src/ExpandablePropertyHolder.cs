@@ -70,10 +70,15 @@ namespace torneTec.Visualization.PropertyGrid
         /// <summary>
         /// Builds the child holders from the converter's property list. If the value is a grid list
         /// of the same item type on every edited object, a table holder is added as well. Children
-        /// are appended and never cleared, so calling this twice duplicates them.
+        /// of an earlier call are disposed first.
         /// </summary>
         internal override void Update()
         {
+            foreach (BasePropertyHolder holder in Childs)
+            {
+                holder.Dispose();
+            }
+            Childs.Clear();
             // One value and one descriptor context per edited object. The descriptor is looked up
             // by name on each object, so objects of different types still resolve their own
             // property.

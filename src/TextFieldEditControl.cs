@@ -310,6 +310,12 @@ namespace torneTec.Visualization.PropertyGrid
                     {
                         object val = PropertyHolder.Converter.ConvertFromString(this.TextBox.Text);
                         PropertyHolder.Value = val;
+                        // An expandable row builds its child rows again, over the new value.
+                        ExpandableItem item = OwningValueItem.OwningItem as ExpandableItem;
+                        if (item != null)
+                        {
+                            item.Update();
+                        }
                     }
                     catch 
                     {

@@ -14,12 +14,25 @@ namespace PropertyGrid.Tests
 {
 	public class TableTests
 	{
-		[TypeConverter(typeof(ExpandableObjectConverter))]
+		[TypeConverter(typeof(OuterConverter))]
 		public class Outer
 		{
 			public Point Location { get; set; } = new Point(1, 2);
 
 			public string Title { get; set; } = "t";
+		}
+
+		public class OuterConverter : ExpandableObjectConverter
+		{
+			public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
+			{
+				return sourceType == typeof(string);
+			}
+
+			public override object ConvertFrom(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value)
+			{
+				return new Outer { Title = (string)value };
+			}
 		}
 
 		public class Shapes
@@ -275,6 +288,9 @@ namespace PropertyGrid.Tests
 				Assert.True(location.IsExpanded);
 				Type(host, Find<SimpleItem>(location, "Y").ValueItem, "9");
 				Assert.Equal(new Point(1, 9), shapes.Nested.Location);
+				Type(host, nested.ValueItem, "u");
+				Type(host, Find<SimpleItem>(nested, "Title").ValueItem, "v");
+				Assert.Equal("v", shapes.Nested.Title);
 
 				host.Grid.SelectedObject = new Other();
 				Assert.False(Find<ExpandableItem>(host.Core.RootItem, "Origin").IsExpanded);
