@@ -1407,7 +1407,7 @@ namespace torneTec.Visualization.PropertyGrid
                                 if (pi != null)
                                 {
                                     object referencedValue = pi.GetValue(obj, null);
-                                    if (referencedValue.ToString() != binding.Value.ToString())
+                                    if (Convert.ToString(referencedValue) != Convert.ToString(binding.Value))
                                     {
                                         isReadOnly = true;
                                     }

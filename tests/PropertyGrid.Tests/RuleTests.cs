@@ -55,6 +55,9 @@ namespace PropertyGrid.Tests
 
 			[DependencyInvokeBinding("Mode", Mode.Advanced)]
 			public string Note { get; set; } = "n";
+
+			[DependencyInvokeBinding("Note", "m")]
+			public string Remark { get; set; }
 		}
 
 		public class Watched : INotifyPropertyChanged, INotifyObjectChanged
@@ -251,7 +254,7 @@ namespace PropertyGrid.Tests
 		[Fact]
 		public void DependentsFollowTheirMasterAtOnce()
 		{
-			Parts parts = new Parts();
+			Parts parts = new Parts { Note = null };
 			using (TestHost host = new TestHost(parts, 400, 400))
 			{
 				ValueItem[] on = Cells(host, "On");
@@ -259,6 +262,7 @@ namespace PropertyGrid.Tests
 				ValueItem depth = Cells(host, "Depth")[0];
 				ValueItem note = Cells(host, "Note")[0];
 				Assert.True(level[0].Property.IsReadOnly && level[1].Property.IsReadOnly && depth.Property.IsReadOnly && note.Property.IsReadOnly);
+				Assert.True(Cells(host, "Remark")[0].Property.IsReadOnly);
 				int updates = 0;
 				depth.Property.PropertyValueChanged += delegate { updates++; };
 
