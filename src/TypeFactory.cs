@@ -39,7 +39,8 @@ namespace torneTec.Visualization.PropertyGrid
 				}
 				return new ValueItemExpandableDefault();
 			}
-			if (holder.GetCustomAttribute(typeof(PredefinedValuesAttribute)) != null)
+			// The predefined-values cell and editor are integer-only.
+			if (holder.GetCustomAttribute(typeof(PredefinedValuesAttribute)) != null && IsNumeric(type) && Type.GetTypeCode(type) < TypeCode.Single)
 			{
 				return new ValueItemPredefinedSpinButton();
 			}

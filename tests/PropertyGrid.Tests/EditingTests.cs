@@ -81,6 +81,9 @@ namespace PropertyGrid.Tests
 			[PredefinedValues(50, 60, 100)]
 			public int Rate { get; set; } = 60;
 
+			[PredefinedValues(0.5, 1.0)]
+			public double Ratio { get; set; } = 1;
+
 			public Shape Shape { get; set; } = Shape.Square;
 
 			[TypeConverter(typeof(SpeedConverter))]
@@ -281,6 +284,10 @@ namespace PropertyGrid.Tests
 				ClickCell(host, rate);
 				Assert.IsType<IntegerSpinButtonPredefinedEditControl>(Editor(host));
 				Editor(host).Refresh();
+
+				// A double with predefined values is typed like any other double.
+				Enter(host, Cell(host, "Ratio"), "0.75");
+				Assert.Equal(0.75, item.Ratio);
 			}
 		}
 
