@@ -397,6 +397,7 @@ namespace torneTec.Visualization.PropertyGrid
 			m_SeperatorRegions.Clear();
 			m_SelectedItem = null;
 			m_HoverItem = null;
+			m_ToolTip.RemoveAll();
 			m_CapturedValueItem = null;
 			m_TableUpdateStorage.Clear();
 			m_DependencyBindingCollector = new DependencyBindingCollector();
@@ -1043,6 +1044,8 @@ namespace torneTec.Visualization.PropertyGrid
 			}
 			if (e.Button == MouseButtons.Right && hit != null)
 			{
+				// The editor the press opened would write its value over a menu entry's change.
+				RemoveControl(true);
 				ShowContextMenu(hit, e.Location);
 			}
 		}
@@ -1178,6 +1181,20 @@ namespace torneTec.Visualization.PropertyGrid
 					e.Handled = true;
 					break;
 			}
+		}
+
+		/// <summary>
+		/// F1 asks for the help of the selected row's property, when it has a HelpID.
+		/// </summary>
+		protected override void OnHelpRequested(HelpEventArgs hevent)
+		{
+			ISupportPropertyAccess access = m_SelectedItem as ISupportPropertyAccess;
+			if (access != null && access.Property != null && access.Property.HelpID != 0)
+			{
+				m_ParentGrid.FireHelpRequest(access.Property.HelpID);
+				hevent.Handled = true;
+			}
+			base.OnHelpRequested(hevent);
 		}
 
 		protected override void OnKeyPress(KeyPressEventArgs e)

@@ -39,6 +39,7 @@ namespace PropertyGrid.Tests
 			[Editor(typeof(ShadeEditor), typeof(UITypeEditor))]
 			public int Shade { get; set; } = 128;
 
+			[torneTec.Visualization.HelpID(7)]
 			public Frame Spacing { get; set; } = new Frame();
 
 			[Editor(typeof(DialogEditor), typeof(UITypeEditor))]
@@ -363,6 +364,11 @@ namespace PropertyGrid.Tests
 					dialog.Close();
 				});
 				Assert.Equal(42, helpID);
+
+				// F1 on a row asks for the help of its property.
+				host.Core.SelectItem(cell.OwningItem);
+				host.Raise("OnHelpRequested", new HelpEventArgs(Point.Empty));
+				Assert.Equal(7, helpID);
 			}
 		}
 	}

@@ -96,6 +96,10 @@ namespace PropertyGrid.Tests
 
 			public ICustomContextMenuItems GetContextMenuItems(string propertyName)
 			{
+				if (propertyName == "Stars")
+				{
+					return new MenuItems(new ToolStripMenuItem("Reset", null, delegate { Stars = 0; }));
+				}
 				return propertyName == "Name" ? new MenuItems(new ToolStripMenuItem("Upper", null, delegate { Name = Name.ToUpper(); })) : null;
 			}
 		}
@@ -226,6 +230,16 @@ namespace PropertyGrid.Tests
 				host.Key(Keys.Apps);
 				ShownItem("Upper").Owner.Hide();
 
+				// The editor that the press opens is closed before the menu can change the value.
+				ValueItemOwnerDraw stars = (ValueItemOwnerDraw)((SimpleItem)Row(host, "Stars")).ValueItem;
+				((RecordingCell)stars.OwnDrawCell).WantsEditor = true;
+				RightClick(host, stars.Bounds.X + 5, stars.Bounds.Y + 5);
+				ToolStripItem reset = ShownItem("Reset");
+				reset.PerformClick();
+				reset.Owner.Hide();
+				host.Core.SelectItem(row);
+				Assert.Equal(0, owned.Stars);
+
 				Table table = (Table)Row(host, "Cells");
 				host.Core.SelectItem(table);
 				host.Key(Keys.Add);
@@ -255,6 +269,13 @@ namespace PropertyGrid.Tests
 				Assert.True(WaitFor(() => tip.Visible));
 				host.Raise("OnMouseWheel", Mouse(MouseButtons.None, n.X + 21, n.Y + 5, -120));
 				Assert.True(host.Core.VerticalScrollOffset > 0);
+				Assert.False(tip.Visible);
+
+				// A new object takes the old one's tooltip away.
+				host.Raise("OnMouseWheel", Mouse(MouseButtons.None, n.X + 21, n.Y + 5, 120));
+				host.Raise("OnMouseMove", Mouse(MouseButtons.None, n.X + 20, n.Y + 5));
+				Assert.True(WaitFor(() => tip.Visible));
+				host.Grid.SelectedObject = new Plain();
 				Assert.False(tip.Visible);
 			}
 		}
