@@ -1042,22 +1042,31 @@ namespace torneTec.Visualization.PropertyGrid
                 // The lock stops descriptor change events raised by each write from running the
                 // full notification path again, unless IncrementSpecificChange is set.
                 PropertyGridValueChangeLock = true;
-                for (int i = 0; i < ReflectedObjects.Length; i++)
+                try
                 {
-                    // This indexes PropertyDescriptors by object position, so the array needs one
-                    // descriptor per reflected object.
-                    PropertyDescriptors[i].SetValue(ReflectedObjects[i], value);
-                    this.Core.OnValueChanged(ReflectedObjects[i], this.Name);
-                    // The change event is raised once per written object. For three selected
-                    // objects, listeners are called three times.
-                    OnPropertyValueChanged();
+                    for (int i = 0; i < ReflectedObjects.Length; i++)
+                    {
+                        // This indexes PropertyDescriptors by object position, so the array needs one
+                        // descriptor per reflected object.
+                        PropertyDescriptors[i].SetValue(ReflectedObjects[i], value);
+                        // Marked dirty before the reports, so listeners and synchronized holders
+                        // read what the objects now store.
+                        IsValueDirty = true;
+                        this.Core.OnValueChanged(ReflectedObjects[i], this.Name);
+                        // The change event is raised once per written object. For three selected
+                        // objects, listeners are called three times.
+                        OnPropertyValueChanged();
+                    }
                 }
-                // Marking the value dirty forces the next get to read back what the objects
-                // actually stored.
-                IsValueDirty = true;
-                PropertyGridValueChangeLock = false;
-                if (this.Core.UndoStack != null && this.Core.UndoStackEnabled)
-                    this.Core.UndoStack.StopRecording();
+                finally
+                {
+                    // Marking the value dirty forces the next get to read back what the objects
+                    // actually stored. A setter that throws still ends the lock and the recording.
+                    IsValueDirty = true;
+                    PropertyGridValueChangeLock = false;
+                    if (this.Core.UndoStack != null && this.Core.UndoStackEnabled)
+                        this.Core.UndoStack.StopRecording();
+                }
             }
         }
         #endregion

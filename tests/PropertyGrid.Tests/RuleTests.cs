@@ -133,7 +133,18 @@ namespace PropertyGrid.Tests
 
 			public bool Fast { get; set; }
 
-			public int Speed { get; set; } = 3;
+			private int m_Speed = 3;
+
+			public int Speed
+			{
+				get { return m_Speed; }
+				set
+				{
+					if (value < 0)
+						throw new ArgumentOutOfRangeException("value");
+					m_Speed = value;
+				}
+			}
 		}
 
 		public class Plain
@@ -204,6 +215,13 @@ namespace PropertyGrid.Tests
 		public class TagOwner
 		{
 			public Tags Tags { get; set; } = new Tags();
+		}
+
+		private readonly List<object> m_Values = new List<object>();
+
+		private void RecordValue(object sender, EventArgs e)
+		{
+			m_Values.Add(((ValueChangeEventArgs)e).Value);
 		}
 
 		private static IEnumerable<GridBaseItem> Items(GridBaseExpandableItem parent)
@@ -324,7 +342,9 @@ namespace PropertyGrid.Tests
 				BasePropertyHolder unsynced = Cells(host, "Unsynced")[0].Property;
 				Assert.Equal("off", state.Value);
 				Assert.Equal("off", unsynced.Value);
+				Cells(host, "On")[0].Property.PropertyValueChanged += new EventHandler(RecordValue);
 				Click(host, Cells(host, "On")[0]);
+				Assert.Equal(new object[] { true }, m_Values);
 				Assert.True(watched.On);
 				Assert.Equal("on", state.Value);
 				Assert.Equal("off", unsynced.Value);
@@ -478,6 +498,19 @@ namespace PropertyGrid.Tests
 				Assert.False(machines[0].Fast);
 				Assert.Equal(2, recorder.Calls.Count);
 				Assert.Equal(4, changes.Count);
+
+				// A setter that refuses the value still ends the recording and the lock.
+				host.Grid.UndoStackEnabled = true;
+				BasePropertyHolder speed = Cells(host, "Speed")[0].Property;
+				try
+				{
+					speed.Value = -1;
+				}
+				catch (ArgumentOutOfRangeException)
+				{
+				}
+				Assert.Equal("stop 00", recorder.Calls[recorder.Calls.Count - 1]);
+				Assert.False(speed.PropertyGridValueChangeLock);
 			}
 		}
 
