@@ -171,11 +171,14 @@ namespace torneTec.Visualization.PropertyGrid
                         }
                         catch
                         {
-                            // A failing write returns at once, leaving the lock set and the undo
-                            // recording running.
-                            return;
+                            // A failing write ends the loop; the lock and the undo recording are
+                            // still ended below.
+                            break;
                         }
                     }
+                    // Marked dirty before the reports, so listeners read what the objects now
+                    // store.
+                    IsValueDirty = true;
                     this.Core.OnValueChanged(ReflectedObjects[0], Name);
                     OnPropertyValueChanged();
                 }

@@ -114,6 +114,23 @@ namespace PropertyGrid.Tests
 			}
 		}
 
+		[TypeConverter(typeof(ExpandableObjectConverter))]
+		public struct Gear
+		{
+			private int m_Ratio;
+
+			public int Ratio
+			{
+				get { return m_Ratio; }
+				set
+				{
+					if (value < 0)
+						throw new ArgumentOutOfRangeException("value");
+					m_Ratio = value;
+				}
+			}
+		}
+
 		public class Machine : IActivatable
 		{
 			private bool m_IsActive = true;
@@ -132,6 +149,9 @@ namespace PropertyGrid.Tests
 			}
 
 			public bool Fast { get; set; }
+
+			[Expanded(true)]
+			public Gear Gear { get; set; }
 
 			private int m_Speed = 3;
 
@@ -511,6 +531,16 @@ namespace PropertyGrid.Tests
 				}
 				Assert.Equal("stop 00", recorder.Calls[recorder.Calls.Count - 1]);
 				Assert.False(speed.PropertyGridValueChangeLock);
+
+				// So does a struct member that refuses it; a written member reports its new value.
+				BasePropertyHolder ratio = Cells(host, "Ratio")[0].Property;
+				ratio.Value = -1;
+				Assert.Equal("stop 00", recorder.Calls[recorder.Calls.Count - 1]);
+				Assert.Equal(0, ratio.Value);
+				ratio.PropertyValueChanged += new EventHandler(RecordValue);
+				ratio.Value = 2;
+				Assert.Equal(2, machines[1].Gear.Ratio);
+				Assert.DoesNotContain(0, m_Values);
 			}
 		}
 
