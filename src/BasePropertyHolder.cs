@@ -363,12 +363,12 @@ namespace torneTec.Visualization.PropertyGrid
                                                                                         {
                                                                                             // The validator method is looked up on each
                                                                                             // reflected object's runtime type. The list gets one
-                                                                                            // entry per object whose type has the method, so the
-                                                                                            // count can be lower than the object count.
+                                                                                            // entry per type that has the method, so the count
+                                                                                            // can be lower than the object count.
                                                                                             foreach (object item in this.ReflectedObjects)
                                                                                             {
 																								MethodInfo methodInfo = item.GetType().GetMethod(((ValidatorGetAttribute)attribute).MethodName);
-                                                                                                if (methodInfo != null)
+                                                                                                if (methodInfo != null && !m_ValidatorGetMethods.Contains(methodInfo))
                                                                                                     m_ValidatorGetMethods.Add(methodInfo);
                                                                                             }
                                                                                         } else
@@ -377,7 +377,7 @@ namespace torneTec.Visualization.PropertyGrid
                                                                                                 foreach (object item in this.ReflectedObjects)
                                                                                                 {
 																									MethodInfo methodInfo = item.GetType().GetMethod(((ValidatorSetAttribute)attribute).MethodName);
-                                                                                                    if (methodInfo != null)
+                                                                                                    if (methodInfo != null && !m_ValidatorSetMethods.Contains(methodInfo))
                                                                                                         m_ValidatorSetMethods.Add(methodInfo);
                                                                                                 }
                                                                                             }
@@ -1081,6 +1081,9 @@ namespace torneTec.Visualization.PropertyGrid
                 {
                     foreach (Object obj in this.ReflectedObjects)
                     {
+                        // A method runs only on the objects of the type it was found on.
+                        if (method.ReflectedType != obj.GetType())
+                            continue;
                         CheckGetHandler getHandler = Delegate.CreateDelegate(typeof(CheckGetHandler), obj, method) as CheckGetHandler;
 
                         if (getHandler() == false)
@@ -1106,6 +1109,8 @@ namespace torneTec.Visualization.PropertyGrid
                 {
                     foreach (Object obj in this.ReflectedObjects)
                     {
+                        if (method.ReflectedType != obj.GetType())
+                            continue;
                         CheckSetHandler setHandler = Delegate.CreateDelegate(typeof(CheckSetHandler), obj, method) as CheckSetHandler;
                         if (setHandler(value, out errorString) == false)
                         {

@@ -131,6 +131,21 @@ namespace PropertyGrid.Tests
 			}
 		}
 
+		public class Named
+		{
+			public int Checks;
+
+			[ValidatorSet("CheckName")]
+			public string Name { get; set; } = "abc";
+
+			public bool CheckName(object value, out string errorString)
+			{
+				Checks++;
+				errorString = null;
+				return true;
+			}
+		}
+
 		public class Machine : IActivatable
 		{
 			private bool m_IsActive = true;
@@ -414,6 +429,14 @@ namespace PropertyGrid.Tests
 				TypeText(host, name, "xyz");
 				Assert.Equal("xyz", obj.Name);
 				Assert.Equal(1, failed);
+
+				// Objects of different types each run their own validator, once.
+				Named[] named = { new Named(), new Named() };
+				host.Grid.SelectedObjects = new object[] { obj, named[0], named[1] };
+				Cells(host, "Name")[0].Property.Value = "ab";
+				Assert.Equal("ab", obj.Name);
+				Assert.Equal("ab", named[1].Name);
+				Assert.Equal(1, named[1].Checks);
 			}
 		}
 
