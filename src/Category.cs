@@ -166,14 +166,14 @@ namespace torneTec.Visualization.PropertyGrid
         /// </summary>
         public int CompareTo(object obj)
         {
-            // When both categories are quick access, each one reports that it comes first, so
-            // their relative order is left to the sort algorithm.
-            if (IsQuickAccess)
+            // When both categories are quick access, both report a SortOrder of int.MaxValue,
+            // so the name decides.
+            var cat = (Category)obj;
+            if (IsQuickAccess && !cat.IsQuickAccess)
             {
                 return -1;
             }
-            var cat = (Category)obj;
-            if (cat.IsQuickAccess)
+            if (cat.IsQuickAccess && !IsQuickAccess)
             {
                 return 1;
             }

@@ -30,6 +30,10 @@ namespace PropertyGrid.Tests
 			{
 				Category[] categories = host.Core.RootItem.Childs.Cast<Category>().ToArray();
 				Assert.Equal(new[] { "Alpha", "Misc", "Zeta" }, categories.Select(c => c.Name));
+				categories[1].IsQuickAccess = categories[2].IsQuickAccess = true;
+				Assert.Equal(0, categories[2].CompareTo(categories[2]));
+				Assert.True(categories[1].CompareTo(categories[2]) < 0 && categories[2].CompareTo(categories[1]) > 0);
+				categories[1].IsQuickAccess = categories[2].IsQuickAccess = false;
 				Assert.Equal(new[] { "Amount", "Enabled" }, categories[0].Childs.Select(i => ((ISupportPropertyAccess)i).Property.DisplayName));
 
 				// Names are drawn: the name column of the first row holds text pixels.
