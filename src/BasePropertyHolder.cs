@@ -1473,6 +1473,9 @@ namespace torneTec.Visualization.PropertyGrid
         /// <remarks>Should not be used directly in user code</remarks>
         public override int GetHashCode()
         {
+            // Equal holders share the property name, so they share this hash as well.
+            if (this.PropertyDescriptor != null)
+                return this.PropertyDescriptor.Name.GetHashCode();
             return base.GetHashCode();
         }
 

@@ -49,11 +49,14 @@ namespace torneTec.Visualization.PropertyGrid
         }
 
         /// <summary>
-        /// The hash stays on reference identity, so items that are equal by property can hash
-        /// differently in hash tables.
+        /// Items exposing a property hash by that property, as Equals compares them by it; other
+        /// items keep the reference hash.
         /// </summary>
         public override int GetHashCode()
         {
+            ISupportPropertyAccess access = this as ISupportPropertyAccess;
+            if ((access != null) && (access.Property != null))
+                return access.Property.GetHashCode();
             return base.GetHashCode();
         }
 

@@ -364,6 +364,11 @@ namespace PropertyGrid.Tests
 				Assert.Same(max[1].Property, collector.GetLocalProperty(id, new object[] { parts.B }));
 				Assert.Null(collector.GetLocalProperty(id, new object[] { parts }));
 				Assert.Null(collector.GetProperty(new Guid(Parts.ModeId)));
+
+				// Rows built again over the same objects are equal and hash alike.
+				SimpleItem row = Items(host.Core.RootItem).OfType<SimpleItem>().First();
+				host.Grid.SelectedObject = parts;
+				Assert.Contains(Items(host.Core.RootItem).OfType<SimpleItem>().First(), new HashSet<GridBaseItem> { row });
 			}
 		}
 
