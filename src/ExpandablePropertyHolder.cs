@@ -245,7 +245,8 @@ namespace torneTec.Visualization.PropertyGrid
         }
         /// <summary>
         /// Pushes the read-only state down to the children only when it differs from the last value
-        /// read. The push happens as a side effect of reading this property.
+        /// read. The push happens as a side effect of reading this property. Children of a holder
+        /// read-only by its parent stay read-only.
         /// </summary>
         public override bool IsReadOnlyByDependencies
         {
@@ -257,7 +258,7 @@ namespace torneTec.Visualization.PropertyGrid
                 {
                     foreach (BasePropertyHolder holder in Childs)
                     {
-                        holder.IsReadOnlyByParent = readonlyByDependencies;
+                        holder.IsReadOnlyByParent = readonlyByDependencies || IsReadOnlyByParent;
                     }
                 }
                 LastReadOnlyDependencyState = readonlyByDependencies;
