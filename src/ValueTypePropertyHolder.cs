@@ -101,8 +101,8 @@ namespace torneTec.Visualization.PropertyGrid
                                 lastValue = pi.GetValue(o, null);
                                 // When selected objects hold different values, IsDirty is set and
                                 // null is returned; without a custom comparer values are compared
-                                // by ToString.
-                                if (!first && lastValue != null && value != null)
+                                // by ToString, and null differs from any other value.
+                                if (!first && (lastValue != null || value != null))
                                 {
                                     if (CustomComparer != null)
                                     {
@@ -114,7 +114,7 @@ namespace torneTec.Visualization.PropertyGrid
                                             break;
                                         }
                                     }
-                                    else if (lastValue.ToString() != value.ToString())
+                                    else if (lastValue == null || value == null || lastValue.ToString() != value.ToString())
                                     {
                                         IsDirty = true;
                                         LastValue = null;
