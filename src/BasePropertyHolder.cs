@@ -210,16 +210,13 @@ namespace torneTec.Visualization.PropertyGrid
                                     // A display name already carried by the property type itself
                                     // is not copied.
                                     bool alreadyExist = false;
-                                    if (m_Description != null)
+                                    object[] attributes = PropertyType.GetCustomAttributes(typeof(DisplayNameAttribute), true);
+                                    foreach (object innerAttribute in attributes)
                                     {
-                                        object[] attributes = PropertyType.GetCustomAttributes(typeof(DisplayNameAttribute), true);
-                                        foreach (object innerAttribute in attributes)
+                                        DisplayNameAttribute aka = innerAttribute as DisplayNameAttribute;
+                                        if (aka.Equals((DisplayNameAttribute)attribute))
                                         {
-                                            DisplayNameAttribute aka = innerAttribute as DisplayNameAttribute;
-                                            if (aka.Equals((DisplayNameAttribute)attribute))
-                                            {
-                                                alreadyExist = true;
-                                            }
+                                            alreadyExist = true;
                                         }
                                     }
                                     if (!alreadyExist)
