@@ -65,8 +65,11 @@ namespace torneTec.Visualization.PropertyGrid
 
         private void OnStateChanged(object sender, System.EventArgs e)
         {
-            // Assumes m_NewButton exists; the handler is attached even when SupportsAdd is false.
-            m_NewButton.ButtonState = OwningTable.Property.IsAddPossible ? TableHeaderButtonState.Normal : TableHeaderButtonState.Disabled;
+            // The handler is attached even when SupportsAdd is false, and then there is no add button.
+            if (m_NewButton != null)
+            {
+                m_NewButton.ButtonState = OwningTable.Property.IsAddPossible ? TableHeaderButtonState.Normal : TableHeaderButtonState.Disabled;
+            }
         }
 
         private void MoveDownButton_MouseDown(object sender, MouseEventArgs e)

@@ -263,7 +263,8 @@ namespace torneTec.Visualization.PropertyGrid
 
         private void OnAddStateChanged(object sender, EventArgs e)
         {
-            m_NewButton.ButtonState = Table.Property.IsAddPossible ? TableHeaderButtonState.Normal : TableHeaderButtonState.Disabled;
+            if (m_NewButton != null)
+                m_NewButton.ButtonState = Table.Property.IsAddPossible ? TableHeaderButtonState.Normal : TableHeaderButtonState.Disabled;
         }
 
         private void m_NewButton_MouseDown(object sender, MouseEventArgs e)

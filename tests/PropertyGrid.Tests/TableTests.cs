@@ -157,6 +157,26 @@ namespace PropertyGrid.Tests
 			public void Remove(int index) { Items.RemoveAt(index); }
 		}
 
+		/// <summary>
+		/// A list that offers no add or remove.
+		/// </summary>
+		public class Bare : IPropertyGridBaseList
+		{
+			[Browsable(false)]
+			public Type ListItemType { get; set; } = typeof(Entry);
+
+			[Browsable(false)]
+			public int Count { get { return 1; } }
+
+			public object Item(int index) { return new Entry(); }
+		}
+
+		public class MixedOwner
+		{
+			[Expanded(true), TypeConverter(typeof(ExpandableObjectConverter))]
+			public IPropertyGridBaseList List { get; set; }
+		}
+
 		public class Owner
 		{
 			[Expanded(true)]
@@ -428,6 +448,11 @@ namespace PropertyGrid.Tests
 				Assert.Equal(TableHeaderButtonState.Normal, add.ButtonState);
 				host.Key(Keys.Insert);
 				Assert.Equal(2, notes.Notes.Count);
+
+				// A table whose first list offers no add has no add button when another list's add state changes.
+				host.Grid.SelectedObjects = new object[] { new MixedOwner { List = new Bare() }, new MixedOwner { List = notes.Notes } };
+				Assert.Empty(((FirstTableHeaderCell)Table(host).HeaderCells[0]).ToolBarButtons);
+				notes.Notes.IsAddPossible = false;
 			}
 		}
 
