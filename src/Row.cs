@@ -534,7 +534,7 @@ namespace torneTec.Visualization.PropertyGrid
                         }
                         break;
                     case Keys.Return:
-                        if (OwningTable.SelectedColummIndex != -1)
+                        if (OwningTable.SelectedColummIndex != -1 && Cells.Count > OwningTable.SelectedColummIndex)
                         {
                             ValueItem cell = Cells[OwningTable.SelectedColummIndex];
 

@@ -498,7 +498,8 @@ namespace torneTec.Visualization.PropertyGrid
 						break;
 						
 					case Keys.Return:
-						if (this.Table.SelectedColummIndex != -1)
+						if (this.Table.SelectedColummIndex != -1
+							&& this.Cells.Count > this.Table.SelectedColummIndex)
 						{
 							ValueElementView cell = this.Cells[this.Table.SelectedColummIndex];
 

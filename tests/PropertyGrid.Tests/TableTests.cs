@@ -348,6 +348,15 @@ namespace PropertyGrid.Tests
 				Assert.Equal("bee", Row(host, 1).Description.Text);
 				Assert.Equal(new[] { 0 }, owner.Entries.Selected);
 			}
+
+			// Return on a row without cells, after Tab has selected the first column, opens nothing.
+			using (TestHost host = new TestHost(new MixedOwner { List = new Bare { ListItemType = typeof(object) } }))
+			{
+				ClickIn(host, Row(host, 0).Description.Bounds);
+				host.Key(Keys.Tab);
+				host.Key(Keys.Return);
+				Assert.Null(host.Core.CurrentActiveCell);
+			}
 		}
 
 		[Fact]
