@@ -389,7 +389,7 @@ namespace torneTec.Visualization.PropertyGrid
             // swallowed instead of reaching the cell.
             switch (e.KeyCode)
             {
-                case Keys.Control:
+                case Keys.ControlKey:
                 case Keys.Down:
                 case Keys.Insert:
                 case Keys.Delete:

@@ -564,7 +564,7 @@ namespace torneTec.Visualization.PropertyGrid
 				case Keys.Delete:
 				// Key-up for the navigation and edit keys is swallowed to match their key-down
 				// handling, so cells never see it.
-				case Keys.Control:
+				case Keys.ControlKey:
 					e.Handled = true;
 					break;
 
