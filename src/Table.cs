@@ -742,7 +742,7 @@ namespace torneTec.Visualization.PropertyGrid
             SelectedColummIndex = -1;
             // The current seperator region is kept and restored after Initialize, so column
             // positions survive the rebuild; the region created by InitializeSeperators is
-            // discarded.
+            // discarded, and the move handlers it took off the kept region are put back.
             SeperatorRegion sp = null;
             if (Seperators != null)
             {
@@ -760,6 +760,8 @@ namespace torneTec.Visualization.PropertyGrid
             if (sp != null)
             {
                 Seperators = sp;
+                Seperators.EndSeperatorMove += new EventHandler(SeperatorRegion_EndSeperatorMove);
+                Seperators.StartSeperatorMove += new EventHandler(SeperatorRegion_StartSeperatorMove);
             }
             Core.AddSeperatorRegion(Seperators);
         }
