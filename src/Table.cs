@@ -915,9 +915,10 @@ namespace torneTec.Visualization.PropertyGrid
                                     ScrollBar.Bounds = vBounds;
                                     if (!ScrollBar.Visible)
                                     {
-                                        ScrollBar.Visible = true;
-                                        // Setting Visible can stay false while the control is not
-                                        // shown, so no scroll update is requested in that case.
+                                        ScrollBar.Visible = !vBounds.IntersectsWith(HeaderCells[0].Bounds);
+                                        // A bar over the header stays hidden, and setting Visible
+                                        // can stay false while the control is not shown, so no
+                                        // scroll update is requested in either case.
                                         if (!ScrollBar.Visible)
                                         {
                                             updateScroll = false;

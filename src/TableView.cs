@@ -192,9 +192,10 @@ namespace torneTec.Visualization.PropertyGrid {
                                         ScrollBar.Visible = false;
                                     ScrollBar.Bounds = barrect;
                                     if (!ScrollBar.Visible) {
-                                        ScrollBar.Visible = true;
-                                        // Setting Visible can fail to stick, for example while the
-                                        // parent is hidden, and then no repaint is requested.
+                                        ScrollBar.Visible = !barrect.IntersectsWith(HeaderCells[0].Bounds);
+                                        // A bar over the header stays hidden, and setting Visible
+                                        // can fail to stick, for example while the parent is
+                                        // hidden; then no repaint is requested.
                                         if (!ScrollBar.Visible)
                                             scrollBarRepaintNeeded = false;
                                     }
