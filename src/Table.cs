@@ -753,6 +753,7 @@ namespace torneTec.Visualization.PropertyGrid
             if (ScrollBar != null)
             {
                 Core.Controls.Remove(ScrollBar);
+                ScrollBar.Dispose();
                 ScrollBar = null;
             }
             InitializeSeperators();

@@ -566,6 +566,7 @@ namespace torneTec.Visualization.PropertyGrid {
 
             if (ScrollBar != null) {
                 Core.Controls.Remove(ScrollBar);
+                ScrollBar.Dispose();
                 ScrollBar = null;
             }
 
