@@ -95,8 +95,8 @@ namespace torneTec.Visualization.PropertyGrid
             // The new item is assumed to be appended, so it becomes the last child row.
             OwningTable.AddNewItem();
             int index = OwningTable.Childs.Count - 1;
-            // Index 0 is excluded, so a list that held only the new item does not select it.
-            if (OwningTable.Childs.Count > index && index > 0)
+            // An empty table after the add gives index -1 and selects nothing.
+            if (OwningTable.Childs.Count > index && index >= 0)
             {
                 Core.SelectItem(OwningTable.Childs[index]);
             }
