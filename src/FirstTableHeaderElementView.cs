@@ -219,6 +219,7 @@ namespace torneTec.Visualization.PropertyGrid
             {
                 m_MoveDownButton.ButtonState = TableHeaderButtonState.Disabled;
                 m_MoveUpButton.ButtonState = TableHeaderButtonState.Disabled;
+                Core.Invalidate(Bounds);
                 // Only a row of this table counts; selecting anything else leaves both move
                 // buttons disabled.
                 if (Core.SelectedItem != null && Core.SelectedItem is RowElementView &&
@@ -241,7 +242,6 @@ namespace torneTec.Visualization.PropertyGrid
                             m_MoveUpButton.ButtonState = TableHeaderButtonState.Normal;
 
                         }
-                        Core.Invalidate(Bounds);
                     }
                 }
             }
