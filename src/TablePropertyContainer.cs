@@ -27,9 +27,10 @@ namespace torneTec.Visualization.PropertyGrid
 		{
 			TableCellDefaultWidth = new Dictionary<string, int> ();
 
-			// Each reflected object subscribes on its own. The initial add and remove flags come
-			// from the last object that provides them; OnAddStateChanged and OnRemoveStateChanged
-			// combine them later.
+			// Each reflected object subscribes on its own. The initial add flag is set only when
+			// every object that provides it allows adding; the initial remove flag comes from the
+			// last object that provides it. OnAddStateChanged and OnRemoveStateChanged combine
+			// them later.
 			foreach (object refItem in ReflectedObjects) {
 				INotifyListChanged inl = refItem as INotifyListChanged;
 				if (inl != null) {
@@ -40,7 +41,7 @@ namespace torneTec.Visualization.PropertyGrid
 				IProvideAddEx provideAdd = refItem as IProvideAddEx;
 				if (provideAdd != null) {
 					provideAdd.AddStateChanged += OnAddStateChanged;
-					IsAddPossible = provideAdd.IsAddPossible;
+					IsAddPossible = IsAddPossible && provideAdd.IsAddPossible;
 				}
 				IProvideRemoveEx provideRemove = refItem as IProvideRemoveEx;
 				if (provideRemove != null) {

@@ -48,8 +48,8 @@ namespace torneTec.Visualization.PropertyGrid
 
         /// <summary>
         /// Subscribes to change and capability events on every edited list. Dispose must
-        /// unsubscribe from the same set. The add and remove flags end up matching the last wrapper
-        /// found, not all of them.
+        /// unsubscribe from the same set. The add flag is set only when every wrapper allows
+        /// adding; the remove flag ends up matching the last wrapper found, not all of them.
         /// </summary>
         public TablePropertyHolder(object[] reflectedObject,
                                    Type reflectedObjectType,
@@ -69,7 +69,7 @@ namespace torneTec.Visualization.PropertyGrid
                 if (addableWrapper != null)
                 {
                     addableWrapper.AddStateChanged += new EventHandler(this.OnAddStateChanged);
-                    this.IsAddPossible = addableWrapper.IsAddPossible;
+                    this.IsAddPossible = this.IsAddPossible && addableWrapper.IsAddPossible;
                 }
 
                 IProvideRemoveEx removableWrapper = o as IProvideRemoveEx;
