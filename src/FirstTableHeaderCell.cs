@@ -65,8 +65,11 @@ namespace torneTec.Visualization.PropertyGrid
 
         private void OnStateChanged(object sender, System.EventArgs e)
         {
-            // Assumes m_NewButton exists; the handler is attached even when SupportsAdd is false.
-            m_NewButton.ButtonState = OwningTable.Property.IsAddPossible ? TableHeaderButtonState.Normal : TableHeaderButtonState.Disabled;
+            // The handler is attached even when SupportsAdd is false, and then there is no add button.
+            if (m_NewButton != null)
+            {
+                m_NewButton.ButtonState = OwningTable.Property.IsAddPossible ? TableHeaderButtonState.Normal : TableHeaderButtonState.Disabled;
+            }
         }
 
         private void MoveDownButton_MouseDown(object sender, MouseEventArgs e)
@@ -92,8 +95,8 @@ namespace torneTec.Visualization.PropertyGrid
             // The new item is assumed to be appended, so it becomes the last child row.
             OwningTable.AddNewItem();
             int index = OwningTable.Childs.Count - 1;
-            // Index 0 is excluded, so a list that held only the new item does not select it.
-            if (OwningTable.Childs.Count > index && index > 0)
+            // An empty table after the add gives index -1 and selects nothing.
+            if (OwningTable.Childs.Count > index && index >= 0)
             {
                 Core.SelectItem(OwningTable.Childs[index]);
             }

@@ -219,6 +219,7 @@ namespace torneTec.Visualization.PropertyGrid
             {
                 m_MoveDownButton.ButtonState = TableHeaderButtonState.Disabled;
                 m_MoveUpButton.ButtonState = TableHeaderButtonState.Disabled;
+                Core.Invalidate(Bounds);
                 // Only a row of this table counts; selecting anything else leaves both move
                 // buttons disabled.
                 if (Core.SelectedItem != null && Core.SelectedItem is RowElementView &&
@@ -241,7 +242,6 @@ namespace torneTec.Visualization.PropertyGrid
                             m_MoveUpButton.ButtonState = TableHeaderButtonState.Normal;
 
                         }
-                        Core.Invalidate(Bounds);
                     }
                 }
             }
@@ -263,7 +263,8 @@ namespace torneTec.Visualization.PropertyGrid
 
         private void OnAddStateChanged(object sender, EventArgs e)
         {
-            m_NewButton.ButtonState = Table.Property.IsAddPossible ? TableHeaderButtonState.Normal : TableHeaderButtonState.Disabled;
+            if (m_NewButton != null)
+                m_NewButton.ButtonState = Table.Property.IsAddPossible ? TableHeaderButtonState.Normal : TableHeaderButtonState.Disabled;
         }
 
         private void m_NewButton_MouseDown(object sender, MouseEventArgs e)

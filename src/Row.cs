@@ -389,7 +389,7 @@ namespace torneTec.Visualization.PropertyGrid
             // swallowed instead of reaching the cell.
             switch (e.KeyCode)
             {
-                case Keys.Control:
+                case Keys.ControlKey:
                 case Keys.Down:
                 case Keys.Insert:
                 case Keys.Delete:
@@ -534,7 +534,7 @@ namespace torneTec.Visualization.PropertyGrid
                         }
                         break;
                     case Keys.Return:
-                        if (OwningTable.SelectedColummIndex != -1)
+                        if (OwningTable.SelectedColummIndex != -1 && Cells.Count > OwningTable.SelectedColummIndex)
                         {
                             ValueItem cell = Cells[OwningTable.SelectedColummIndex];
 

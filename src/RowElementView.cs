@@ -498,7 +498,8 @@ namespace torneTec.Visualization.PropertyGrid
 						break;
 						
 					case Keys.Return:
-						if (this.Table.SelectedColummIndex != -1)
+						if (this.Table.SelectedColummIndex != -1
+							&& this.Cells.Count > this.Table.SelectedColummIndex)
 						{
 							ValueElementView cell = this.Cells[this.Table.SelectedColummIndex];
 
@@ -563,7 +564,7 @@ namespace torneTec.Visualization.PropertyGrid
 				case Keys.Delete:
 				// Key-up for the navigation and edit keys is swallowed to match their key-down
 				// handling, so cells never see it.
-				case Keys.Control:
+				case Keys.ControlKey:
 					e.Handled = true;
 					break;
 

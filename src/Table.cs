@@ -742,7 +742,7 @@ namespace torneTec.Visualization.PropertyGrid
             SelectedColummIndex = -1;
             // The current seperator region is kept and restored after Initialize, so column
             // positions survive the rebuild; the region created by InitializeSeperators is
-            // discarded.
+            // discarded, and the move handlers it took off the kept region are put back.
             SeperatorRegion sp = null;
             if (Seperators != null)
             {
@@ -753,6 +753,7 @@ namespace torneTec.Visualization.PropertyGrid
             if (ScrollBar != null)
             {
                 Core.Controls.Remove(ScrollBar);
+                ScrollBar.Dispose();
                 ScrollBar = null;
             }
             InitializeSeperators();
@@ -760,6 +761,8 @@ namespace torneTec.Visualization.PropertyGrid
             if (sp != null)
             {
                 Seperators = sp;
+                Seperators.EndSeperatorMove += new EventHandler(SeperatorRegion_EndSeperatorMove);
+                Seperators.StartSeperatorMove += new EventHandler(SeperatorRegion_StartSeperatorMove);
             }
             Core.AddSeperatorRegion(Seperators);
         }
@@ -913,9 +916,10 @@ namespace torneTec.Visualization.PropertyGrid
                                     ScrollBar.Bounds = vBounds;
                                     if (!ScrollBar.Visible)
                                     {
-                                        ScrollBar.Visible = true;
-                                        // Setting Visible can stay false while the control is not
-                                        // shown, so no scroll update is requested in that case.
+                                        ScrollBar.Visible = !vBounds.IntersectsWith(HeaderCells[0].Bounds);
+                                        // A bar over the header stays hidden, and setting Visible
+                                        // can stay false while the control is not shown, so no
+                                        // scroll update is requested in either case.
                                         if (!ScrollBar.Visible)
                                         {
                                             updateScroll = false;

@@ -157,6 +157,26 @@ namespace PropertyGrid.Tests
 			public void Remove(int index) { Items.RemoveAt(index); }
 		}
 
+		/// <summary>
+		/// A list that offers no add or remove.
+		/// </summary>
+		public class Bare : IPropertyGridBaseList
+		{
+			[Browsable(false)]
+			public Type ListItemType { get; set; } = typeof(Entry);
+
+			[Browsable(false)]
+			public int Count { get { return 1; } }
+
+			public object Item(int index) { return new Entry(); }
+		}
+
+		public class MixedOwner
+		{
+			[Expanded(true), TypeConverter(typeof(ExpandableObjectConverter))]
+			public IPropertyGridBaseList List { get; set; }
+		}
+
 		public class Owner
 		{
 			[Expanded(true)]
@@ -328,6 +348,15 @@ namespace PropertyGrid.Tests
 				Assert.Equal("bee", Row(host, 1).Description.Text);
 				Assert.Equal(new[] { 0 }, owner.Entries.Selected);
 			}
+
+			// Return on a row without cells, after Tab has selected the first column, opens nothing.
+			using (TestHost host = new TestHost(new MixedOwner { List = new Bare { ListItemType = typeof(object) } }))
+			{
+				ClickIn(host, Row(host, 0).Description.Bounds);
+				host.Key(Keys.Tab);
+				host.Key(Keys.Return);
+				Assert.Null(host.Core.CurrentActiveCell);
+			}
 		}
 
 		[Fact]
@@ -428,6 +457,11 @@ namespace PropertyGrid.Tests
 				Assert.Equal(TableHeaderButtonState.Normal, add.ButtonState);
 				host.Key(Keys.Insert);
 				Assert.Equal(2, notes.Notes.Count);
+
+				// A table whose first list offers no add has no add button when another list's add state changes.
+				host.Grid.SelectedObjects = new object[] { new MixedOwner { List = new Bare() }, new MixedOwner { List = notes.Notes } };
+				Assert.Empty(((FirstTableHeaderCell)Table(host).HeaderCells[0]).ToolBarButtons);
+				notes.Notes.IsAddPossible = false;
 			}
 		}
 
