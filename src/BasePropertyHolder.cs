@@ -1700,6 +1700,10 @@ namespace torneTec.Visualization.PropertyGrid
                         try
                         {
                             this.PropertyDescriptors[index].SetValue(oneObject, value);
+                            // Only a write that went through is reported.
+                            IsValueDirty = true;
+                            this.Core.OnValueChanged(oneObject, Name);
+                            OnPropertyValueChanged();
                         }
                         catch
                         {
@@ -1707,8 +1711,6 @@ namespace torneTec.Visualization.PropertyGrid
                         finally
                         {
                             IsValueDirty = true;
-                            this.Core.OnValueChanged(oneObject, Name);
-                            OnPropertyValueChanged();
                         }
                     }
                 }
