@@ -24,7 +24,7 @@ namespace torneTec.Visualization.PropertyGrid
 
         /// <summary>
         /// Created only for writable holders; read-only holders leave this null, so members that
-        /// touch it without a null check must not run for them.
+        /// touch it without a null check must not run for them. Clicks and resizing check it.
         /// </summary>
         private TextBox m_ValueBox;
         private bool m_ValueChanged = false;
@@ -242,8 +242,11 @@ namespace torneTec.Visualization.PropertyGrid
 
         public virtual void MouseIsDown(MouseEventArgs e)
         {
-            m_ValueBox.Focus();
-            m_ValueBox.SelectionStart = m_ValueBox.Text.Length;
+            if (m_ValueBox != null)
+            {
+                m_ValueBox.Focus();
+                m_ValueBox.SelectionStart = m_ValueBox.Text.Length;
+            }
         }
         #endregion
         #region Protected Methods
@@ -476,7 +479,10 @@ namespace torneTec.Visualization.PropertyGrid
         protected override void OnResize(EventArgs e)
         {
             base.OnResize(e);
-            m_ValueBox.Bounds = new Rectangle(Core.LeftCellMargin, 2, this.Bounds.Width - 20, 16);
+            if (m_ValueBox != null)
+            {
+                m_ValueBox.Bounds = new Rectangle(Core.LeftCellMargin, 2, this.Bounds.Width - 20, 16);
+            }
         }
 
         protected override void OnMouseMove(MouseEventArgs e)

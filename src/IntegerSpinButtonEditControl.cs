@@ -14,8 +14,8 @@ namespace torneTec.Visualization.PropertyGrid
         #region Private Member Variables
 
         /// <summary>
-        /// Created only for writable holders; the mouse, paint and resize overrides use it without
-        /// a null check.
+        /// Created only for writable holders; the mouse, paint and resize overrides skip it while
+        /// it is null.
         /// </summary>
         private DecimalSpinButton m_NumericUpDown;
 
@@ -183,7 +183,7 @@ namespace torneTec.Visualization.PropertyGrid
         {
             // Clicks on the spin area are ignored while the property is dirty, which matches the
             // disabled state set at construction.
-            if (m_NumericUpDown.Rect.Contains(e.Location) && !this.Property.IsDirty)
+            if (m_NumericUpDown != null && m_NumericUpDown.Rect.Contains(e.Location) && !this.Property.IsDirty)
             {
                 // Capture keeps mouse-up and mouse-move events coming while a spin button is held
                 // down.
@@ -236,7 +236,10 @@ namespace torneTec.Visualization.PropertyGrid
         protected override void OnResize(EventArgs e)
         {
             base.OnResize(e);
-            m_NumericUpDown.Rect = new Rectangle((this.Bounds.Width - 18), 0, 17, 16);
+            if (m_NumericUpDown != null)
+            {
+                m_NumericUpDown.Rect = new Rectangle((this.Bounds.Width - 18), 0, 17, 16);
+            }
         }
 
         protected override void OnPaint(PaintEventArgs e)
@@ -253,7 +256,7 @@ namespace torneTec.Visualization.PropertyGrid
         {
             // Forwards only real moves, since OldLocation is updated in the base call after this
             // check.
-            if (OldLocation != e.Location)
+            if (m_NumericUpDown != null && OldLocation != e.Location)
             {
                 m_NumericUpDown.OnMouseMove(e);
             }
@@ -269,29 +272,38 @@ namespace torneTec.Visualization.PropertyGrid
         protected override void OnMouseUp(MouseEventArgs e)
         {
             base.OnMouseUp(e);
-            m_NumericUpDown.OnMouseUp(e);
-            Invalidate(m_NumericUpDown.Rect);
+            if (m_NumericUpDown != null)
+            {
+                m_NumericUpDown.OnMouseUp(e);
+                Invalidate(m_NumericUpDown.Rect);
+            }
         }
 
         protected override void OnMouseEnter(EventArgs e)
         {
             base.OnMouseEnter(e);
-            m_NumericUpDown.OnMouseEnter(e);
-            Invalidate(m_NumericUpDown.Rect);
+            if (m_NumericUpDown != null)
+            {
+                m_NumericUpDown.OnMouseEnter(e);
+                Invalidate(m_NumericUpDown.Rect);
+            }
         }
 
         protected override void OnMouseLeave(EventArgs e)
         {
             base.OnMouseLeave(e);
-            m_NumericUpDown.OnMouseLeave(e);
-            Invalidate(m_NumericUpDown.Rect);
+            if (m_NumericUpDown != null)
+            {
+                m_NumericUpDown.OnMouseLeave(e);
+                Invalidate(m_NumericUpDown.Rect);
+            }
         }
 
         protected override void OnMouseDoubleClick(MouseEventArgs e)
         {
             base.OnMouseDoubleClick(e);
 
-            if (m_NumericUpDown.Rect.Contains(e.Location) == true)
+            if (m_NumericUpDown != null && m_NumericUpDown.Rect.Contains(e.Location) == true)
             {
                 m_NumericUpDown.OnMouseDoubleClick(e);
                 Invalidate(m_NumericUpDown.Rect);

@@ -249,6 +249,17 @@ namespace PropertyGrid.Tests
 					Assert.Equal(6L, Convert.ToInt64(property.GetValue(item)));
 				}
 			}
+
+			// The editor of a read-only value has no text box and no spin button; it is still
+			// sized and clicked.
+			using (TestHost host = new TestHost(new { Count = 3 }))
+			{
+				IntegerSpinButtonEditControl control = new IntegerSpinButtonEditControl(host.Core, Cell(host, "Count").Property);
+				control.Bounds = new Rectangle(0, 0, 100, 18);
+				Raise(control, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 95, 5, 0));
+				Raise(control, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 95, 5, 0));
+				control.Dispose();
+			}
 		}
 
 		[Fact]
