@@ -235,6 +235,8 @@ namespace torneTec.Visualization.PropertyGrid
             {
                 textBox.SelectAll();
                 textBox.Cut();
+                // A cut from the menu has no key event, so the change is marked here.
+                ValueChanged = true;
             }
         }
 

@@ -226,6 +226,8 @@ namespace torneTec.Visualization.PropertyGrid
             {
                 m_TextBox.SelectAll();
                 m_TextBox.Cut();
+                // A cut from the menu has no key event, so the change is marked here.
+                m_TextBoxValueChange = true;
             }
         }
 

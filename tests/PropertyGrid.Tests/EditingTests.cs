@@ -400,6 +400,13 @@ namespace PropertyGrid.Tests
 				Assert.Equal("pasted", Clipboard.GetText());
 				Raise(Box(host), "OnKeyDown", new KeyEventArgs(Keys.Return));
 				Assert.Equal("", item.Text);
+
+				// A cut is written when the cell is left without another key.
+				host.Key(Keys.Control | Keys.V);
+				host.Core.RemoveControl(true);
+				host.Key(Keys.Control | Keys.X);
+				host.Core.RemoveControl(true);
+				Assert.Equal("", item.Text);
 			}
 		}
 
