@@ -118,13 +118,12 @@ namespace torneTec.Visualization.PropertyGrid
                 BasePropertyHolder item = (BasePropertyHolder)PropertyHolder;
                 if (item.PropertyType == typeof(String))
                 {
-                    // A null string value gives empty text. Any other null value throws on
-                    // ToString.
+                    // A null value, of a string or of any other type, gives empty text.
                     textBox.Text = (string)item.Value;
                 }
                 else
                 {
-                    textBox.Text = item.Value.ToString();
+                    textBox.Text = Convert.ToString(item.Value);
                 }
             }
         }

@@ -227,6 +227,13 @@ namespace PropertyGrid.Tests
 				Assert.Equal(TimeSpan.FromSeconds(70), item.Span);
 				Enter(host, span, "no time");
 				Assert.Equal(TimeSpan.FromSeconds(70), item.Span);
+
+				// A value of another type that differs between the objects shows as empty text.
+				host.Grid.SelectedObjects = new object[] { item, new Texts() };
+				using (TextFieldEditControl control = new TextFieldEditControl(host.Core, Cell(host, "Span").Property))
+				{
+					Assert.Equal("", control.TextBox.Text);
+				}
 			}
 		}
 
