@@ -727,10 +727,13 @@ namespace torneTec.Visualization.PropertyGrid
             {
                 if (OwningValueItem != null)
                 {
-                    // Assumes the owning item is a ValueItemUIType; any other type makes vi null
-                    // and this line throws.
+                    // Only a ValueItemUIType forwards key presses; any other owning item is left
+                    // alone.
                     ValueItemUIType vi = OwningValueItem as ValueItemUIType;
-                    vi.ForwardKeyPress = true;
+                    if (vi != null)
+                    {
+                        vi.ForwardKeyPress = true;
+                    }
                 }
             }
         }
