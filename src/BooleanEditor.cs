@@ -119,7 +119,11 @@ namespace torneTec.Visualization.PropertyGrid
 			}
 
 			this.Core.Invalidate();
-			this.m_CheckBox.Text = this.Property.Value.ToString();
+			// A null value, as in Indeterminate, leaves the text unchanged, as ResetValue does.
+			if (this.Property.Value != null)
+			{
+				this.m_CheckBox.Text = this.Property.Value.ToString();
+			}
 		}
 	}
 }

@@ -41,8 +41,10 @@ namespace torneTec.Visualization.PropertyGrid
                 PropertyHolder.Value = false;
 
             Core.Invalidate();
-            // The box caption mirrors the current value as text.
-            m_CheckBox.Text = PropertyHolder.Value.ToString();
+            // The box caption mirrors the current value as text; a null value, as in
+            // Indeterminate, leaves it unchanged, as ResetValue does.
+            if (PropertyHolder.Value != null)
+                m_CheckBox.Text = PropertyHolder.Value.ToString();
         }
 
         #region methods

@@ -353,6 +353,16 @@ namespace PropertyGrid.Tests
 				Color[] checked_ = box(host.Snapshot());
 				Assert.NotEqual(unchecked_, mixed);
 				Assert.NotEqual(checked_, mixed);
+
+				// The check box editor shows values that come to differ as mixed and writes nothing.
+				using (CheckBoxEditControl control = new CheckBoxEditControl(host.Core, flag.Property))
+				{
+					b.Flag = false;
+					host.Core.Refresh();
+					control.ResetValue();
+					Assert.True(a.Flag);
+					Assert.False(b.Flag);
+				}
 			}
 		}
 
