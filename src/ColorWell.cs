@@ -515,7 +515,10 @@ namespace torneTec.Visualization.PropertyGrid
 						m_OpenWellButton_MouseOver = false;
 						m_OpenWellButton_MouseDown = true;
 						this.Invalidate();
+						// As for a click: OnPaint releases capture while the dialog runs.
+						disableCapture = true;
 						ShowColorDialog();
+						disableCapture = false;
 					}
 					// press
 					else if(m_SelectedButton_MouseOver)

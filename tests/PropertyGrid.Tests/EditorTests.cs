@@ -223,6 +223,46 @@ namespace PropertyGrid.Tests
 				WhileShown<ColorWell>(() => host.Key(Keys.Return), well => Raise(well, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 50, 30, 0)));
 				Assert.Equal(Color.FromArgb(0, 255, 0), a.Colour);
 				Assert.Equal(Color.FromArgb(0, 255, 0), b.Colour);
+
+				// Return on the "..." button, reached with the arrows, opens the colour dialog; the
+				// palette leaves the mouse to the dialog while it runs.
+				bool pressed = false;
+				bool? captured = null;
+				void PressOpenButton()
+				{
+					ColorWell well = Application.OpenForms.OfType<ColorWell>().Single();
+					for (int i = 0; i < 6; i++)
+					{
+						Raise(well, "OnKeyDown", new KeyEventArgs(Keys.Down));
+					}
+					Raise(well, "OnKeyDown", new KeyEventArgs(Keys.Return));
+				}
+				void Look(object sender, EventArgs e)
+				{
+					Form last = Application.OpenForms[Application.OpenForms.Count - 1];
+					if (last is ColorWell && !pressed)
+					{
+						pressed = true;
+						last.BeginInvoke(new MethodInvoker(PressOpenButton));
+					}
+					else if (last != host.Form)
+					{
+						if (!(last is ColorWell))
+						{
+							ColorWell well = Application.OpenForms.OfType<ColorWell>().Single();
+							well.Refresh();
+							captured = well.Capture;
+						}
+						last.Close();
+					}
+				}
+				using (Timer timer = new Timer { Interval = 50 })
+				{
+					timer.Tick += new EventHandler(Look);
+					timer.Start();
+					host.Key(Keys.Return);
+				}
+				Assert.True(captured == false);
 			}
 		}
 
