@@ -100,8 +100,9 @@ namespace torneTec.Visualization.PropertyGrid
                 this.WriteValue();
                 if (newValue.ToString() != this.Property.Value.ToString())
                 {
-                    // Holder.Value as decimal text is parsed in the current display format, but if
-                    // parsing fails the override below returns the spinner's current value.
+                    // ParseText reads the text box, which WriteValue has just filled from the stored
+                    // value in the display format; if parsing fails the override below returns the
+                    // spinner's current value.
                     m_NumericUpDown.Value = ParseText(this.Property.Value.ToString());
                 }
             }
