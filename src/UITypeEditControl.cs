@@ -129,6 +129,8 @@ namespace torneTec.Visualization.PropertyGrid
                 {
                     m_TextBox.Text = input.ToString();
                     m_TextBox.Select(m_TextBox.Text.Length, 0);
+                    // The typed character is a change, even if no other key follows.
+                    m_TextBoxValueChange = true;
                 }
             }
         }
