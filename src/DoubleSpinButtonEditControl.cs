@@ -448,11 +448,9 @@ namespace torneTec.Visualization.PropertyGrid
 					try
 					{
 						changing = true;
-						double dData;
-						// The double.TryParse gate means only plain decimal text is written; hex
-						// forms such as 0x0A pass the converter below but fail here, so they are
-						// never written by this method.
-						if (m_ValueBox.Text != null && double.TryParse(m_ValueBox.Text, out dData))
+						// Only text that the converter below reads is written: decimal, or hex
+						// forms such as 0x0A.
+						if (m_ValueBox.Text != null && StringToNumberConverter.Convert(m_ValueBox.Text) != null)
 						{
 							// Using a converter which allows other numbers than decimal for input (e.g. 0x0A, OxA for hexadecimal)
 							string  sText = StringToNumberConverter.Convert(m_ValueBox.Text).ToString();
