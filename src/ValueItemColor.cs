@@ -122,11 +122,12 @@ namespace torneTec.Visualization.PropertyGrid
 				p.Y += this.Bounds.Location.Y + this.Bounds.Height+1;
 
 				m_ColorWell.Location = GetOptimalPosition(p,m_ColorWell.Bounds.Size);
-				// ShowDialog blocks until the palette closes, so the handler is detached and the
-				// field cleared only after it is gone.
+				// ShowDialog blocks until the palette closes, so the handler is detached, the
+				// palette disposed and the field cleared only after it is gone.
 				m_ColorWell.ShowDialog(Core.ParentGrid);
 
 				m_ColorWell.ValueConfirmed -= new ValueConfirmedEventHandler(m_ColorWell_ValueConfirmed);
+				m_ColorWell.Dispose();
 				m_ColorWell = null;
 			}
 		}
