@@ -415,6 +415,7 @@ namespace torneTec.Visualization.PropertyGrid
 				Close();
 			}
             customColors = cd.CustomColors;
+			cd.Dispose();
 		}
 
 		protected override void OnMouseUp(MouseEventArgs e)
