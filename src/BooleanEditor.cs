@@ -101,6 +101,7 @@ namespace torneTec.Visualization.PropertyGrid
 		/// <param name="e">An  <see cref="T:System.EventArgs"/> that contains the event data.</param>
 		protected override void OnResize(System.EventArgs e)
 		{
+			base.OnResize(e);
 			// Fixed offset to line the check box up inside the cell.
 			this.m_CheckBox.Location = new Point(2, -3);
 		}

@@ -51,6 +51,7 @@ namespace torneTec.Visualization.PropertyGrid
 
         protected override void OnResize(EventArgs e)
         {
+            base.OnResize(e);
             // The box is offset up by 3 pixels to line up with the cell text.
             m_CheckBox.Location = new Point(2, -3);
         }

@@ -162,6 +162,7 @@ namespace torneTec.Visualization.PropertyGrid
 
         protected override void OnResize(EventArgs e)
         {
+            base.OnResize(e);
             // The box is positioned 2 pixels left and 1 up, and shortened by 4 pixels, to fit
             // inside the cell.
             ComboBox.ItemHeight = Bounds.Height - 4;

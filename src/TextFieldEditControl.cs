@@ -170,6 +170,7 @@ namespace torneTec.Visualization.PropertyGrid
         /// <param name="e">event args</param>
         protected override void OnResize(EventArgs e)
         {
+            base.OnResize(e);
             // Text starts at the grid's left margin and 2px down; the width is reduced by the same
             // amounts.
             textBox.Bounds = new Rectangle(this.Core.LeftCellMargin,

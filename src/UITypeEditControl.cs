@@ -409,6 +409,7 @@ namespace torneTec.Visualization.PropertyGrid
 		/// <param name="e">event args</param>
 		protected override void OnResize(EventArgs e)
 		{
+			base.OnResize(e);
 			// The button is as wide as the text "..." plus one pixel, right-aligned with a 2px
 			// margin, and one pixel shorter than the cell. Example: "..." measuring 12 wide in a
 			// 200-wide cell gives x=186, width 13.
