@@ -41,14 +41,17 @@ namespace torneTec.Visualization.PropertyGrid
                 PropertyHolder.Value = false;
 
             Core.Invalidate();
-            // The box caption mirrors the current value as text.
-            m_CheckBox.Text = PropertyHolder.Value.ToString();
+            // The box caption mirrors the current value as text; a null value, as in
+            // Indeterminate, leaves it unchanged, as ResetValue does.
+            if (PropertyHolder.Value != null)
+                m_CheckBox.Text = PropertyHolder.Value.ToString();
         }
 
         #region methods
 
         protected override void OnResize(EventArgs e)
         {
+            base.OnResize(e);
             // The box is offset up by 3 pixels to line up with the cell text.
             m_CheckBox.Location = new Point(2, -3);
         }

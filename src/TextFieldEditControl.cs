@@ -118,13 +118,12 @@ namespace torneTec.Visualization.PropertyGrid
                 BasePropertyHolder item = (BasePropertyHolder)PropertyHolder;
                 if (item.PropertyType == typeof(String))
                 {
-                    // A null string value gives empty text. Any other null value throws on
-                    // ToString.
+                    // A null value, of a string or of any other type, gives empty text.
                     textBox.Text = (string)item.Value;
                 }
                 else
                 {
-                    textBox.Text = item.Value.ToString();
+                    textBox.Text = Convert.ToString(item.Value);
                 }
             }
         }
@@ -171,6 +170,7 @@ namespace torneTec.Visualization.PropertyGrid
         /// <param name="e">event args</param>
         protected override void OnResize(EventArgs e)
         {
+            base.OnResize(e);
             // Text starts at the grid's left margin and 2px down; the width is reduced by the same
             // amounts.
             textBox.Bounds = new Rectangle(this.Core.LeftCellMargin,
@@ -235,6 +235,8 @@ namespace torneTec.Visualization.PropertyGrid
             {
                 textBox.SelectAll();
                 textBox.Cut();
+                // A cut from the menu has no key event, so the change is marked here.
+                ValueChanged = true;
             }
         }
 

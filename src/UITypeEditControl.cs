@@ -129,6 +129,8 @@ namespace torneTec.Visualization.PropertyGrid
                 {
                     m_TextBox.Text = input.ToString();
                     m_TextBox.Select(m_TextBox.Text.Length, 0);
+                    // The typed character is a change, even if no other key follows.
+                    m_TextBoxValueChange = true;
                 }
             }
         }
@@ -226,6 +228,8 @@ namespace torneTec.Visualization.PropertyGrid
             {
                 m_TextBox.SelectAll();
                 m_TextBox.Cut();
+                // A cut from the menu has no key event, so the change is marked here.
+                m_TextBoxValueChange = true;
             }
         }
 
@@ -405,6 +409,7 @@ namespace torneTec.Visualization.PropertyGrid
 		/// <param name="e">event args</param>
 		protected override void OnResize(EventArgs e)
 		{
+			base.OnResize(e);
 			// The button is as wide as the text "..." plus one pixel, right-aligned with a 2px
 			// margin, and one pixel shorter than the cell. Example: "..." measuring 12 wide in a
 			// 200-wide cell gives x=186, width 13.
@@ -725,10 +730,13 @@ namespace torneTec.Visualization.PropertyGrid
             {
                 if (OwningValueItem != null)
                 {
-                    // Assumes the owning item is a ValueItemUIType; any other type makes vi null
-                    // and this line throws.
+                    // Only a ValueItemUIType forwards key presses; any other owning item is left
+                    // alone.
                     ValueItemUIType vi = OwningValueItem as ValueItemUIType;
-                    vi.ForwardKeyPress = true;
+                    if (vi != null)
+                    {
+                        vi.ForwardKeyPress = true;
+                    }
                 }
             }
         }

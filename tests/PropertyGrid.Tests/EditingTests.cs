@@ -227,6 +227,13 @@ namespace PropertyGrid.Tests
 				Assert.Equal(TimeSpan.FromSeconds(70), item.Span);
 				Enter(host, span, "no time");
 				Assert.Equal(TimeSpan.FromSeconds(70), item.Span);
+
+				// A value of another type that differs between the objects shows as empty text.
+				host.Grid.SelectedObjects = new object[] { item, new Texts() };
+				using (TextFieldEditControl control = new TextFieldEditControl(host.Core, Cell(host, "Span").Property))
+				{
+					Assert.Equal("", control.TextBox.Text);
+				}
 			}
 		}
 
@@ -248,6 +255,17 @@ namespace PropertyGrid.Tests
 					host.Core.RemoveControl(true);
 					Assert.Equal(6L, Convert.ToInt64(property.GetValue(item)));
 				}
+			}
+
+			// The editor of a read-only value has no text box and no spin button; it is still
+			// sized and clicked.
+			using (TestHost host = new TestHost(new { Count = 3 }))
+			{
+				IntegerSpinButtonEditControl control = new IntegerSpinButtonEditControl(host.Core, Cell(host, "Count").Property);
+				control.Bounds = new Rectangle(0, 0, 100, 18);
+				Raise(control, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 95, 5, 0));
+				Raise(control, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 95, 5, 0));
+				control.Dispose();
 			}
 		}
 
@@ -335,6 +353,16 @@ namespace PropertyGrid.Tests
 				Color[] checked_ = box(host.Snapshot());
 				Assert.NotEqual(unchecked_, mixed);
 				Assert.NotEqual(checked_, mixed);
+
+				// The check box editor shows values that come to differ as mixed and writes nothing.
+				using (CheckBoxEditControl control = new CheckBoxEditControl(host.Core, flag.Property))
+				{
+					b.Flag = false;
+					host.Core.Refresh();
+					control.ResetValue();
+					Assert.True(a.Flag);
+					Assert.False(b.Flag);
+				}
 			}
 		}
 
@@ -388,6 +416,13 @@ namespace PropertyGrid.Tests
 				host.Key(Keys.Control | Keys.X);
 				Assert.Equal("pasted", Clipboard.GetText());
 				Raise(Box(host), "OnKeyDown", new KeyEventArgs(Keys.Return));
+				Assert.Equal("", item.Text);
+
+				// A cut is written when the cell is left without another key.
+				host.Key(Keys.Control | Keys.V);
+				host.Core.RemoveControl(true);
+				host.Key(Keys.Control | Keys.X);
+				host.Core.RemoveControl(true);
 				Assert.Equal("", item.Text);
 			}
 		}
