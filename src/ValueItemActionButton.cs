@@ -134,10 +134,10 @@ namespace torneTec.Visualization.PropertyGrid
 		public override void OnMouseUp(MouseEventArgs e)
 		{
 			// only when bool.
-			if (Property.Value is bool &&  !Property.IsReadOnlyByDependencies)
+			if (Property.Value is bool &&  !Property.IsReadOnly)
 			{
-				// Each mouse-up toggles the value, even for a trigger. Read-only-by-dependency
-				// values stay unchanged.
+				// Each mouse-up toggles the value, even for a trigger. A read-only or non-settable
+				// value, drawn as a disabled button, stays unchanged.
 				Property.Value = !(bool)Property.Value;
 			}
 			if (ActionButton.Type == ActionButtonType.Trigger)
@@ -146,8 +146,8 @@ namespace torneTec.Visualization.PropertyGrid
 			}
 			else
 			{
- 				// This cast throws when the value is not a bool or is null.
- 				if ((bool)Property.Value)
+				// A value that is not a bool, or null, leaves the switch released.
+				if (Property.Value is bool && (bool)Property.Value)
 				{
 					ButtonState = PushButtonState.Pressed;
 				}
@@ -186,7 +186,7 @@ namespace torneTec.Visualization.PropertyGrid
 			base.OnKeyUp (e);
 			
 			// only when bool.
-			if ((e.KeyCode == Keys.Space || e.KeyCode == Keys.Return) && Property.Value is bool &&  !Property.IsReadOnlyByDependencies)
+			if ((e.KeyCode == Keys.Space || e.KeyCode == Keys.Return) && Property.Value is bool &&  !Property.IsReadOnly)
 			{
 				// Releasing Space or Enter toggles the value, as the check box does on these keys.
 				Property.Value = !(bool)Property.Value;

@@ -364,6 +364,17 @@ namespace PropertyGrid.Tests
 				Assert.True(item.Fire);
 				host.Key(Keys.Space);
 				Assert.True(item.Power);
+
+				// A button drawn disabled toggles nothing, by click or by key; a mixed switch is released.
+				power.Property.IsReadOnlyByParent = true;
+				ClickCell(host, power);
+				Assert.True(item.Power);
+				host.Key(Keys.Space);
+				Assert.True(item.Power);
+				Choices other = new Choices();
+				host.Grid.SelectedObjects = new object[] { item, other };
+				ClickCell(host, Cell(host, "Power"));
+				Assert.True(item.Power && !other.Power);
 			}
 		}
 
