@@ -64,8 +64,8 @@ namespace torneTec.Visualization.PropertyGrid
 
             PushButtonState state = this.m_ButtonState;
 
-            // Only the drawn state shows read-only by parent. Keyboard and mouse input only check
-            // read-only by dependencies.
+            // Read-only by dependencies or by parent draws the button disabled; keyboard and mouse
+            // input check the same two states.
             if (this.Property.IsReadOnlyByDependencies || this.Property.IsReadOnlyByParent)
             {
                 state = PushButtonState.Disabled;
@@ -85,7 +85,7 @@ namespace torneTec.Visualization.PropertyGrid
         public override void OnKeyUp(KeyEventArgs e)
         {
             base.OnKeyUp(e);
-            if (!this.Property.IsReadOnlyByDependencies)
+            if (!this.Property.IsReadOnlyByDependencies && !this.Property.IsReadOnlyByParent)
             {
                 if (e.KeyCode == Keys.Return)
                 {
@@ -105,7 +105,7 @@ namespace torneTec.Visualization.PropertyGrid
             // Normal whether or not it opened.
             if (m_ButtonRect.Contains(e.Location))
             {
-                if (!this.Property.IsReadOnlyByDependencies && m_ButtonRect.Contains(e.Location))
+                if (!this.Property.IsReadOnlyByDependencies && !this.Property.IsReadOnlyByParent && m_ButtonRect.Contains(e.Location))
                 {
                     // The Pressed state is set before the modal dialog opens, but it is reset to
                     // Normal as soon as the dialog returns.

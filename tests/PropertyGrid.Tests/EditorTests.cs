@@ -346,6 +346,15 @@ namespace PropertyGrid.Tests
 				WhileShown(() => host.Click(cell.Bounds.Right - 9, cell.Bounds.Y + 5), look);
 				Assert.Same(undo, embedded.UndoStack);
 				Assert.Equal(new object[] { a.Spacing, b.Spacing }, embedded.SelectedObjects);
+
+				// Read-only by its parent, the button is drawn disabled and opens nothing.
+				cell.Property.IsReadOnlyByParent = true;
+				void ClickButton() { host.Click(cell.Bounds.Right - 9, cell.Bounds.Y + 5); }
+				void PressReturn() { host.Key(Keys.Return); }
+				void ClickOpens() { WhileShown(ClickButton, look); }
+				void ReturnOpens() { WhileShown(PressReturn, look); }
+				Assert.Throws<Xunit.Sdk.TrueException>(ClickOpens);
+				Assert.Throws<Xunit.Sdk.TrueException>(ReturnOpens);
 			}
 		}
 
