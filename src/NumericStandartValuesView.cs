@@ -81,8 +81,14 @@ namespace torneTec.Visualization.PropertyGrid
       if (EditControl != null)
       {
         // The key is sent again so that it arrives in the editor, which was just cleared, as its
-        // first character.
-        SendKeys.SendWait(e.KeyChar.ToString(CultureInfo.InvariantCulture));
+        // first character. SendKeys treats some characters as special, so these are wrapped in
+        // braces to be sent as literal text.
+        string keys = e.KeyChar.ToString(CultureInfo.InvariantCulture);
+        if ("+^%~(){}[]".IndexOf(e.KeyChar) >= 0)
+        {
+          keys = "{" + keys + "}";
+        }
+        SendKeys.SendWait(keys);
       }
     }
 

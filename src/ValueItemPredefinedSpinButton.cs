@@ -171,7 +171,14 @@ namespace torneTec.Visualization.PropertyGrid
       if(this.EditControl != null)
       {
         // The character is re-sent as a keystroke so it reaches the editor that now has focus.
-        SendKeys.SendWait(e.KeyChar.ToString());
+        // SendKeys treats some characters as special, so these are wrapped in braces to be sent
+        // as literal text.
+        string keys = e.KeyChar.ToString();
+        if ("+^%~(){}[]".IndexOf(e.KeyChar) >= 0)
+        {
+          keys = "{" + keys + "}";
+        }
+        SendKeys.SendWait(keys);
       }
 		}
 	}
