@@ -269,7 +269,8 @@ namespace torneTec.Visualization.PropertyGrid
                 m_Visible = false;
             }
 
-            if (VisibleChanged != null)
+            // A collapsed row passes on only hiding, so its children stay hidden when it is shown.
+            if (VisibleChanged != null && (IsExpanded || !e.IsVisible))
 			{
                 // The original sender is passed on, so grandchildren see the row that was
                 // expanded, not their direct parent.

@@ -297,6 +297,15 @@ namespace PropertyGrid.Tests
 				host.Grid.SelectedObject = shapes;
 				Assert.True(Find<ExpandableItem>(host.Core.RootItem, "Origin").IsExpanded);
 				Assert.True(Find<ExpandableItem>(host.Core.RootItem, "Location").IsExpanded);
+
+				// Rows under a collapsed row stay hidden when the rows above it are shown again.
+				nested = Find<ExpandableItem>(host.Core.RootItem, "Nested");
+				ClickIn(host, nested.Description.Bounds);
+				host.Key(Keys.Subtract);
+				host.Core.SelectItem((Category)nested.Parent);
+				host.Key(Keys.Subtract);
+				host.Key(Keys.Add);
+				Assert.False(Find<ExpandableItem>(nested, "Location").Visible);
 			}
 		}
 
