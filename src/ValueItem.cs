@@ -33,15 +33,6 @@ namespace torneTec.Visualization.PropertyGrid
 			m_BackgroundColor = SystemColors.Window;
 		}
 
-		/// <summary>
-		/// The finalizer goes through Dispose, so event handlers are detached and the holder is
-		/// disposed even when Dispose is never called.
-		/// </summary>
-		~ValueItem() 
-		{
-			Dispose();
-		}
-
 		#endregion
 		
 		#region Overrideable protected methods
@@ -159,10 +150,16 @@ namespace torneTec.Visualization.PropertyGrid
 			{
 				return(m_PropertyHolder);
 			}
-			// Handlers are attached each time a holder is assigned, and an earlier holder is never
-			// detached. Assigning the same holder twice makes each event run twice.
+			// The handlers on an earlier holder are detached before they are attached to the new
+			// one, so assigning the same holder twice runs each event once.
 			set
 			{
+				if (m_PropertyHolder != null)
+				{
+					m_PropertyHolder.InternalValueChanged -= new ValueChangeEventHandler(OnValueChanged);
+					m_PropertyHolder.EditorRequested -= new EventHandler(PropertyHolder_EditorRequested);
+					m_PropertyHolder.SetValueFailedByValidator -= new EventHandler(m_PropertyHolder_SetValueFailedByValidator);
+				}
 				m_PropertyHolder = value;
 				
 				if (m_PropertyHolder != null)
@@ -313,8 +310,6 @@ namespace torneTec.Visualization.PropertyGrid
 			// only selects the row and repaints.
 			if (Property != null && !Property.IsValid)
 			{
-				Core.SelectItem(OwningItem);
-				
 				Rectangle newInvalLargeRect;
 				// The repaint area spans both the previously selected row and this row, so the old
 				// highlight is cleared along with the new one being drawn. For example, rows at
@@ -322,8 +317,6 @@ namespace torneTec.Visualization.PropertyGrid
 				Rectangle oldSelectedBounds = Rectangle.Empty;
 
 				// The bounds are read before SelectItem, so they belong to the previous selection.
-				// In the invalid branch, SelectItem has already run, so SelectedItem is probably
-				// this row.
 				if (Core.SelectedItem != null)
 				{
 					oldSelectedBounds = Core.SelectedItem.Bounds;
@@ -336,6 +329,7 @@ namespace torneTec.Visualization.PropertyGrid
 				{
 					newInvalLargeRect = OwningItem.Bounds;
 				}
+				Core.SelectItem(OwningItem);
 				Core.Invalidate(newInvalLargeRect);
 			}
 			else
@@ -397,9 +391,7 @@ namespace torneTec.Visualization.PropertyGrid
 		/// </summary>
 		public virtual void Dispose()
 		{
-			// The m_Disposed flag makes Dispose idempotent, which matters because the finalizer
-			// calls it too. GC.SuppressFinalize is never called, so the finalizer still runs
-			// later.
+			// The m_Disposed flag makes Dispose idempotent.
 			if (!m_Disposed) 
 			{
 				if (Property != null) 
@@ -411,6 +403,7 @@ namespace torneTec.Visualization.PropertyGrid
 					Property.SetValueFailedByValidator -= new EventHandler(m_PropertyHolder_SetValueFailedByValidator);
 					Property.Dispose();
 				}
+				m_StringFormat.Dispose();
 
 				m_Disposed = true;
 			}
