@@ -276,7 +276,9 @@ namespace torneTec.Visualization.PropertyGrid
 				// The value column starts one pixel right of the separator and is inset by one
 				// pixel, so the separator line and border drawn above stay visible.
 				Rectangle valueBounds = new Rectangle(this.Core.SeperatorPosition + 1, Bounds.Y + 1, Bounds.Width - this.Core.SeperatorPosition + Bounds.X -1 , this.Core.CellHeight - 1);
-				e.Graphics.FillRectangle(new Pen(Core.BackColor).Brush, valueBounds);
+				SolidBrush valueBrush = new SolidBrush(Core.BackColor);
+				e.Graphics.FillRectangle(valueBrush, valueBounds);
+				valueBrush.Dispose();
 			    if (ValueItem != null && ValueItem.Property.IsValid==true)
 				{
 					ValueItem.Draw(e);

@@ -80,7 +80,7 @@ namespace torneTec.Visualization.PropertyGrid
                         {
                             if (this.IsPressed)
                             {
-                                ControlPaint.DrawCheckBox(e.Graphics, empty, ButtonState.Pushed);
+                                ControlPaint.DrawCheckBox(e.Graphics, empty, ButtonState.Checked | ButtonState.Pushed);
                             }
                             else
                             {
