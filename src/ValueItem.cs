@@ -33,6 +33,15 @@ namespace torneTec.Visualization.PropertyGrid
 			m_BackgroundColor = SystemColors.Window;
 		}
 
+		/// <summary>
+		/// The finalizer goes through Dispose, so event handlers are detached and the holder is
+		/// disposed even when Dispose is never called.
+		/// </summary>
+		~ValueItem() 
+		{
+			Dispose();
+		}
+
 		#endregion
 		
 		#region Overrideable protected methods
@@ -391,7 +400,9 @@ namespace torneTec.Visualization.PropertyGrid
 		/// </summary>
 		public virtual void Dispose()
 		{
-			// The m_Disposed flag makes Dispose idempotent.
+			// The m_Disposed flag makes Dispose idempotent, which matters because the finalizer
+			// calls it too. GC.SuppressFinalize is never called, so the finalizer still runs
+			// later.
 			if (!m_Disposed) 
 			{
 				if (Property != null) 
