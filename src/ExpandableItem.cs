@@ -22,7 +22,7 @@ namespace torneTec.Visualization.PropertyGrid
 		{
 			m_Description = description;
 			m_Description.OwningItem = this;
-			m_ExpandablePropertyHolder = (ExpandablePropertyHolder)propHolder;
+			m_ExpandablePropertyHolder = propHolder;
 			
 			// Only the value item is built here; the child rows wait for Initialize so that
 			// constructing a row never builds its whole subtree.
