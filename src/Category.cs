@@ -147,10 +147,10 @@ namespace torneTec.Visualization.PropertyGrid
                 {
                     foreach (GridBaseItem child in Childs)
                     {
-                        IGridItem testi = child.QueryHitPoint(x, y);
-                        if (testi != null)
+                        IGridItem hit = child.QueryHitPoint(x, y);
+                        if (hit != null)
                         {
-                            item = testi;
+                            item = hit;
                             break;
                         }
                     }
@@ -259,8 +259,8 @@ namespace torneTec.Visualization.PropertyGrid
             Rectangle r = new Rectangle(rowRectangle.X, Bounds.Y, Bounds.Width, Core.CellHeight);
 
 
-            Rectangle r2 = Bounds;
-            Rectangle glyphBounds = new Rectangle(r2.X + 6, Bounds.Y + 5, 10, 10);
+            Rectangle bounds = Bounds;
+            Rectangle glyphBounds = new Rectangle(bounds.X + 6, Bounds.Y + 5, 10, 10);
 
             // A double click on the glyph is excluded because the two single clicks before it
             // already toggled the category.
