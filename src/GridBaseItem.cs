@@ -40,10 +40,10 @@ namespace torneTec.Visualization.PropertyGrid
             GridBaseItem item = obj as GridBaseItem;
             if (item != null)
             {
-                ISupportPropertyAccess access1 = item as ISupportPropertyAccess;
-                ISupportPropertyAccess access2 = this as ISupportPropertyAccess;
-                if((access1 != null) && (access2 != null))
-                    result = (access1.Property.Equals(access2.Property));
+                ISupportPropertyAccess otherAccess = item as ISupportPropertyAccess;
+                ISupportPropertyAccess ownAccess = this as ISupportPropertyAccess;
+                if((otherAccess != null) && (ownAccess != null))
+                    result = (otherAccess.Property.Equals(ownAccess.Property));
             }
             return result;
         }
