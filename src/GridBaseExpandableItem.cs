@@ -167,12 +167,12 @@ namespace torneTec.Visualization.PropertyGrid
 		/// </summary>
 		public virtual void Expand()
 		{
-            // oldValue means "the state actually changes", so ExpandStateChanged fires only on a
+            // stateChanges means "the state actually changes", so ExpandStateChanged fires only on a
             // real transition, while VisibleChanged fires every time.
-            bool oldValue = false;
+            bool stateChanges = false;
             if (!m_Expanded)
             {
-                oldValue = true;
+                stateChanges = true;
             }
            
 
@@ -185,7 +185,7 @@ namespace torneTec.Visualization.PropertyGrid
             }
             if (ExpandStateChanged != null)
 			{
-                if (oldValue)
+                if (stateChanges)
                 {
                     ExpandStateChanged(this, new ExpandStateChangedEventArgs(true));
                 }
@@ -207,10 +207,10 @@ namespace torneTec.Visualization.PropertyGrid
         public virtual void Collapse()
 		{
             // Same order as Expand: local flags, shared state, then events, then scroll update.
-            bool oldValue = false;
+            bool stateChanges = false;
             if (m_Expanded)
             {
-                oldValue = true;
+                stateChanges = true;
             }
             m_Expanded = false;
             m_Visible = false;
@@ -220,7 +220,7 @@ namespace torneTec.Visualization.PropertyGrid
             }
             if (ExpandStateChanged != null)
             {
-                if (oldValue)
+                if (stateChanges)
                 {
                     ExpandStateChanged(this, new ExpandStateChangedEventArgs(false));
                 }
