@@ -9,15 +9,15 @@ namespace torneTec.Visualization.PropertyGrid
   internal class DescriptionCell : GridBaseItem
 	{
 		private StringFormat	m_StringFormat;
-		private BasePropertyHolder m_PropertyDescriptor;
+		private BasePropertyHolder m_PropertyHolder;
     private bool m_IsReadOnly = false;
 
 		/// <summary>
 		/// Text is drawn vertically centred and on one line; long names are not wrapped.
 		/// </summary>
-		public DescriptionCell(BasePropertyHolder descriptor, Core core, IGridExpandable parent) : base(core,parent)
+		public DescriptionCell(BasePropertyHolder propertyHolder, Core core, IGridExpandable parent) : base(core,parent)
 		{
-      m_PropertyDescriptor=descriptor;
+      m_PropertyHolder=propertyHolder;
       m_StringFormat = new StringFormat();
 			StringFormat.LineAlignment=StringAlignment.Center;
 			StringFormat.FormatFlags=StringFormatFlags.NoWrap;
@@ -125,11 +125,11 @@ namespace torneTec.Visualization.PropertyGrid
     {
       get
       {
-        return m_PropertyDescriptor;
+        return m_PropertyHolder;
       }
       set
       {
-        m_PropertyDescriptor = value;
+        m_PropertyHolder = value;
       }
     }
 	}
