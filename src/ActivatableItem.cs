@@ -39,7 +39,7 @@ namespace torneTec.Visualization.PropertyGrid
         {
 
             bool? isActive = null;
-            bool isFirst = false;
+            bool hasReference = false;
             m_SelectedActivatableObjects = new object[Core.SelectedObjects.Length];
             Array.Copy(Core.SelectedObjects, m_SelectedActivatableObjects, m_SelectedActivatableObjects.Length);
             foreach (object obj in Core.SelectedObjects)
@@ -52,10 +52,10 @@ namespace torneTec.Visualization.PropertyGrid
 
                     // The first activatable object sets the reference value that all later ones
                     // are compared against.
-                    if (!isFirst)
+                    if (!hasReference)
                     {   
                         isActive = activatable.IsActive;
-                        isFirst = true;
+                        hasReference = true;
                         continue;
                     }
                     else
@@ -78,7 +78,7 @@ namespace torneTec.Visualization.PropertyGrid
                 {
                     // One object that is not IActivatable makes the whole selection mixed. The
                     // loop stops here, so objects after it are not subscribed to.
-                    isFirst = true;
+                    hasReference = true;
                     isActive = null;
                     break;
                 }
@@ -204,17 +204,17 @@ namespace torneTec.Visualization.PropertyGrid
         void OnActiveStateChanged(object sender, ActiveStateChangedEventArgs e)
         {
             bool? isActive = null;
-            bool isFirst = false;
+            bool hasReference = false;
             foreach (object obj in Core.SelectedObjects)
             {
                 IActivatable activatable = obj as IActivatable;
 
                 if (activatable != null)
                 {
-                    if (!isFirst)
+                    if (!hasReference)
                     {
                         isActive = activatable.IsActive;
-                        isFirst = true;
+                        hasReference = true;
                         continue;
                     }
                     else
@@ -233,7 +233,7 @@ namespace torneTec.Visualization.PropertyGrid
                 }
                 else
                 {
-                    isFirst = true;
+                    hasReference = true;
                     isActive = null;
                     break;
                 }
