@@ -89,9 +89,9 @@ namespace torneTec.Visualization.PropertyGrid
         {
             // Duplicate names are not added again; the existing entry only takes over a sort order
             // when it has none yet.
-            Category loaded = TryGetCategory(item.Name);
+            Category existing = TryGetCategory(item.Name);
 
-            if (loaded == null)
+            if (existing == null)
             {
               
                 // Keeps the sibling links in insertion order until Sort rebuilds them.
@@ -105,8 +105,8 @@ namespace torneTec.Visualization.PropertyGrid
             }
             else
             {
-                if (loaded.SortOrder.HasValue == false)
-                    loaded.SortOrder = item.SortOrder;
+                if (existing.SortOrder.HasValue == false)
+                    existing.SortOrder = item.SortOrder;
             }
         }
 
