@@ -188,11 +188,11 @@ namespace torneTec.Visualization.PropertyGrid
                     if (overrideExist || (!overrideExist && m_UITypeEditorType == null))
                     {
                         m_UITypeEditorType = Type.GetType(((EditorAttribute)attribute).EditorTypeName);
-                        UITypeEditor uIEditor = UITypeEditor;
-                        if (uIEditor != null)
+                        UITypeEditor editor = UITypeEditor;
+                        if (editor != null)
                         {
-							m_UITypeEditorEditStyle = uIEditor.GetEditStyle();
-                            m_UITypeEditorPaintSupported = uIEditor.GetPaintValueSupported();
+							m_UITypeEditorEditStyle = editor.GetEditStyle();
+                            m_UITypeEditorPaintSupported = editor.GetPaintValueSupported();
                         }
                     }
                 } else
@@ -213,8 +213,8 @@ namespace torneTec.Visualization.PropertyGrid
                                     object[] attributes = PropertyType.GetCustomAttributes(typeof(DisplayNameAttribute), true);
                                     foreach (object innerAttribute in attributes)
                                     {
-                                        DisplayNameAttribute aka = innerAttribute as DisplayNameAttribute;
-                                        if (aka.Equals((DisplayNameAttribute)attribute))
+                                        DisplayNameAttribute typeAttribute = innerAttribute as DisplayNameAttribute;
+                                        if (typeAttribute.Equals((DisplayNameAttribute)attribute))
                                         {
                                             alreadyExist = true;
                                         }
@@ -233,8 +233,8 @@ namespace torneTec.Visualization.PropertyGrid
                                             object[] attributes = PropertyType.GetCustomAttributes(typeof(DescriptionAttribute), true);
                                             foreach (object innerAttribute in attributes)
                                             {
-                                                DescriptionAttribute aka = innerAttribute as DescriptionAttribute;
-                                                if (aka.Equals((DescriptionAttribute)attribute))
+                                                DescriptionAttribute typeAttribute = innerAttribute as DescriptionAttribute;
+                                                if (typeAttribute.Equals((DescriptionAttribute)attribute))
                                                 {
                                                     alreadyExist = true;
                                                 }
@@ -840,16 +840,16 @@ namespace torneTec.Visualization.PropertyGrid
         /// </summary>
         public override bool Equals(object obj)
         {
-            BasePropertyHolder bph = obj as BasePropertyHolder;
+            BasePropertyHolder other = obj as BasePropertyHolder;
 			bool result = base.Equals(obj);
 
-			if (bph != null && bph.PropertyDescriptor != null && this.PropertyDescriptor != null)
-				if (bph.PropertyDescriptor.Name == this.PropertyDescriptor.Name && bph.ReflectedObjects.Length == this.ReflectedObjects.Length)
+			if (other != null && other.PropertyDescriptor != null && this.PropertyDescriptor != null)
+				if (other.PropertyDescriptor.Name == this.PropertyDescriptor.Name && other.ReflectedObjects.Length == this.ReflectedObjects.Length)
 				{
                     result = true;
-                    for (Int32 i = 0; i < bph.ReflectedObjects.Length; i++)
+                    for (Int32 i = 0; i < other.ReflectedObjects.Length; i++)
 					{
-                        if (bph.ReflectedObjects[i] != this.ReflectedObjects[i])
+                        if (other.ReflectedObjects[i] != this.ReflectedObjects[i])
 						{
                             result = false;
                             break;
@@ -873,19 +873,19 @@ namespace torneTec.Visualization.PropertyGrid
             // receives null for it. The extended grid editor replaces any declared editor.
             get
             {
-                UITypeEditor uITypeEditor = null;
+                UITypeEditor editor = null;
                 if (UITypeEditorType != null)
                 {
                     ConstructorInfo ci = UITypeEditorType.GetConstructor(new Type[] { typeof(Type) });
                     if (ci == null)
-                        uITypeEditor = Activator.CreateInstance(UITypeEditorType) as UITypeEditor;
+                        editor = Activator.CreateInstance(UITypeEditorType) as UITypeEditor;
                     else
-                        uITypeEditor = Activator.CreateInstance(UITypeEditorType, new object[] { null }) as UITypeEditor;
+                        editor = Activator.CreateInstance(UITypeEditorType, new object[] { null }) as UITypeEditor;
                 }
 
                 if (UseExtendedPropertyGrid)
-                    uITypeEditor = Activator.CreateInstance(typeof(PropertyGridExtendeUITypeEditor), new object[] { this }) as UITypeEditor;
-                return uITypeEditor;
+                    editor = Activator.CreateInstance(typeof(PropertyGridExtendeUITypeEditor), new object[] { this }) as UITypeEditor;
+                return editor;
             }
         }
 
