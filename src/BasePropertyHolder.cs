@@ -214,7 +214,7 @@ namespace torneTec.Visualization.PropertyGrid
                                     foreach (object innerAttribute in attributes)
                                     {
                                         DisplayNameAttribute typeAttribute = innerAttribute as DisplayNameAttribute;
-                                        if (typeAttribute.Equals((DisplayNameAttribute)attribute))
+                                        if (typeAttribute.Equals(attribute))
                                         {
                                             alreadyExist = true;
                                         }
@@ -234,7 +234,7 @@ namespace torneTec.Visualization.PropertyGrid
                                             foreach (object innerAttribute in attributes)
                                             {
                                                 DescriptionAttribute typeAttribute = innerAttribute as DescriptionAttribute;
-                                                if (typeAttribute.Equals((DescriptionAttribute)attribute))
+                                                if (typeAttribute.Equals(attribute))
                                                 {
                                                     alreadyExist = true;
                                                 }
