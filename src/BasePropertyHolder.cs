@@ -685,7 +685,6 @@ namespace torneTec.Visualization.PropertyGrid
         /// </summary>
         internal virtual ContextMenuStrip GetCustomContextMenu(Point p)
         {
-            ContextMenuStrip mergeMenu = null;
             ICustomContextMenuItems[] menuItems = new ICustomContextMenuItems[this.ReflectedObjects.Length];
             int counter = 0;
             foreach (Object obj in this.ReflectedObjects)
@@ -711,8 +710,7 @@ namespace torneTec.Visualization.PropertyGrid
                 }
                 counter++;
             }
-            mergeMenu = CustomContextMenuMerger.Merge(menuItems);
-            return mergeMenu;
+            return CustomContextMenuMerger.Merge(menuItems);
         }
 
 		internal bool IsEnum
@@ -1258,8 +1256,7 @@ namespace torneTec.Visualization.PropertyGrid
 					return -1;//crnt has fixed position, tester does not
 				return 1;//crnt does not have fixed position
 			}
-            int result = this.PropertyDescriptor.Name.CompareTo(tester.PropertyDescriptor.Name);//tester and crnt are both null
-			return result;
+            return this.PropertyDescriptor.Name.CompareTo(tester.PropertyDescriptor.Name);//tester and crnt are both null
         }
 
         #endregion
