@@ -1145,7 +1145,7 @@ namespace torneTec.Visualization.PropertyGrid
             get { return this.Core.DependencyMasterCollector; }
         }
 
-        internal PropertySynchronizationManager PropertySynchronizationKeys
+        internal PropertySynchronizationManager PropertySynchronizationManager
         {
             get { return this.Core.PropertySynchronizationManager; }
         }
