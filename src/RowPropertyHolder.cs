@@ -20,11 +20,11 @@ namespace torneTec.Visualization.PropertyGrid
         {
             foreach (object obj in objects)
             {
-                INotifyListItemChanged notifyPropertyChanged = obj as INotifyListItemChanged;
-                if (notifyPropertyChanged != null)
+                INotifyListItemChanged notifyingItem = obj as INotifyListItemChanged;
+                if (notifyingItem != null)
                 {
                     // Each item that notifies is subscribed; Dispose unsubscribes the same items.
-                    notifyPropertyChanged.ListItemChanged += new EventHandler(ReflectedObject_ListItemChanged);
+                    notifyingItem.ListItemChanged += new EventHandler(ReflectedObject_ListItemChanged);
                 }
             }
         }
@@ -71,10 +71,10 @@ namespace torneTec.Visualization.PropertyGrid
 
         internal override void Update()
         {
-            Dictionary<string, PropertyDescriptor> a = new Dictionary<string, PropertyDescriptor>();
+            Dictionary<string, PropertyDescriptor> interfaceDescriptors = new Dictionary<string, PropertyDescriptor>();
             // Descriptors declared in interfaces of the first object's type are looked up by name
             // and set on each cell as its PropertyDescriptorBaseClass.
-            ReflectionHelper.GetPropertiesDeclaredInInterfaces(PropertyDescriptor, ReflectedObjects[0].GetType(), ref a);
+            ReflectionHelper.GetPropertiesDeclaredInInterfaces(PropertyDescriptor, ReflectedObjects[0].GetType(), ref interfaceDescriptors);
 
 
             // There is one cell per member descriptor of the parent table. Each cell receives the
@@ -90,21 +90,21 @@ namespace torneTec.Visualization.PropertyGrid
 
                 if (properties == null)
                 {
-                    BasePropertyHolder li = new BasePropertyHolder(ReflectedObjects, ReflectedObjectType, propertyDescriptors, Core);
-                    li.Parent = this;
+                    BasePropertyHolder cell = new BasePropertyHolder(ReflectedObjects, ReflectedObjectType, propertyDescriptors, Core);
+                    cell.Parent = this;
                     PropertyDescriptor baseDescr = null;
-                    a.TryGetValue(li.Name, out baseDescr);
-                    li.PropertyDescriptorBaseClass = baseDescr;
-                    m_ChildPropertyHolder.Add(li);
+                    interfaceDescriptors.TryGetValue(cell.Name, out baseDescr);
+                    cell.PropertyDescriptorBaseClass = baseDescr;
+                    m_ChildPropertyHolder.Add(cell);
                 }
                 else
                 {
-                    BasePropertyHolder li = new BasePropertyHolder(ReflectedObjects, ReflectedObjectType, propertyDescriptors, Core);
-                    li.Parent = this;
+                    BasePropertyHolder cell = new BasePropertyHolder(ReflectedObjects, ReflectedObjectType, propertyDescriptors, Core);
+                    cell.Parent = this;
                     PropertyDescriptor baseDescr = null;
-                    a.TryGetValue(li.Name, out baseDescr);
-                    li.PropertyDescriptorBaseClass = baseDescr;
-                    m_ChildPropertyHolder.Add(li);
+                    interfaceDescriptors.TryGetValue(cell.Name, out baseDescr);
+                    cell.PropertyDescriptorBaseClass = baseDescr;
+                    m_ChildPropertyHolder.Add(cell);
                 }
             }
             // Cells use the same order as header cells (larger positive SortOrderID first, then
@@ -214,10 +214,10 @@ namespace torneTec.Visualization.PropertyGrid
             
             foreach (object obj in ReflectedObjects)
             {
-                INotifyListItemChanged notifyPropertyChanged = obj as INotifyListItemChanged;
-                if (notifyPropertyChanged != null)
+                INotifyListItemChanged notifyingItem = obj as INotifyListItemChanged;
+                if (notifyingItem != null)
                 {
-                    notifyPropertyChanged.ListItemChanged -= new EventHandler(ReflectedObject_ListItemChanged);
+                    notifyingItem.ListItemChanged -= new EventHandler(ReflectedObject_ListItemChanged);
                 }
             }
             base.Dispose();
