@@ -114,8 +114,6 @@ namespace torneTec.Visualization.PropertyGrid
 
         private int CellSort(BasePropertyHolder h1, BasePropertyHolder h2)
         {
-            int teufel;
-
             if (h2.SortOrderID.HasValue)
             {
                 if (h1.SortOrderID.HasValue)
@@ -160,8 +158,7 @@ namespace torneTec.Visualization.PropertyGrid
                 }
             }
 
-            teufel = h1.DisplayName.CompareTo(h2.DisplayName);
-            return teufel;
+            return h1.DisplayName.CompareTo(h2.DisplayName);
         }
 
         public override List<BasePropertyHolder> Childs
