@@ -59,10 +59,10 @@ namespace torneTec.Visualization.PropertyGrid
         {
             foreach (object o in reflectedObject)
             {
-                INotifyListChanged obj = o as INotifyListChanged;
-                if (obj != null)
+                INotifyListChanged notifyingList = o as INotifyListChanged;
+                if (notifyingList != null)
                 {
-                    obj.ListChanged += new EventHandler(notifyListChanged_ListChanged);
+                    notifyingList.ListChanged += new EventHandler(notifyListChanged_ListChanged);
                 }
 
                 IProvideAddEx addableWrapper = o as IProvideAddEx;
@@ -324,7 +324,7 @@ namespace torneTec.Visualization.PropertyGrid
                 }
                 foreach (PropertyDescriptor prop in ReflectionHelper.GetPropertiesFromTypes(itemTypes))
                 {
-                    bool browsable = false;
+                    bool hidden = false;
                     foreach (Attribute attribute in prop.Attributes)
                     {
                         BrowsableAttribute browsableAttribute = attribute as BrowsableAttribute;
@@ -332,7 +332,7 @@ namespace torneTec.Visualization.PropertyGrid
                         {
                             if (browsableAttribute.Browsable == false)
                             {
-                                browsable = true;
+                                hidden = true;
                             }
                         }
                         else
@@ -341,7 +341,7 @@ namespace torneTec.Visualization.PropertyGrid
                             hiddenProperties.TryGetValue(prop.Name, out hiddenPropertyWithSameName);
                             if (hiddenPropertyWithSameName != null && hiddenPropertyWithSameName.IsBrowsable == false)
                             {
-                                browsable = true;
+                                hidden = true;
                             }
                         }
 
@@ -351,7 +351,7 @@ namespace torneTec.Visualization.PropertyGrid
                             AddDefaultWidth(prop.Name, tableCellDefaultWidthAttribute.Width, true);
                         }
                     }
-                    if (!browsable)
+                    if (!hidden)
                     {
                         if (!VisibleProperties.ContainsKey(prop.Name))
                         {
@@ -370,17 +370,17 @@ namespace torneTec.Visualization.PropertyGrid
                 // The row count is the smallest Count across the edited lists, so only indices
                 // present in every list are shown. For example, lists of 3, 5 and 4 items give 3
                 // rows.
-                int maxColumns = ((IPropertyGridBaseList)ReflectedObjects[0]).Count;
+                int rowCount = ((IPropertyGridBaseList)ReflectedObjects[0]).Count;
                 for (int i = 0; i < ReflectedObjects.Length; i++)
                 {
                     int compareCount = ((IPropertyGridBaseList)ReflectedObjects[i]).Count;
-                    if(compareCount < maxColumns)
+                    if(compareCount < rowCount)
                     {
-                        maxColumns = compareCount;
+                        rowCount = compareCount;
                     }
                 }
 
-                for (int i = 0; i < maxColumns; i++)
+                for (int i = 0; i < rowCount; i++)
                 {
                     object[] items = new object[ReflectedObjects.Length];
                     for (int j = 0; j < ReflectedObjects.Length; j++)
@@ -672,10 +672,10 @@ namespace torneTec.Visualization.PropertyGrid
         {
             foreach (object o in ReflectedObjects)
             {
-                INotifyListChanged obj = o as INotifyListChanged;
-                if (obj != null)
+                INotifyListChanged notifyingList = o as INotifyListChanged;
+                if (notifyingList != null)
                 {
-                    obj.ListChanged -= new EventHandler(notifyListChanged_ListChanged);
+                    notifyingList.ListChanged -= new EventHandler(notifyListChanged_ListChanged);
                 }
 
                 IProvideAddEx addableWrapper = o as IProvideAddEx;
