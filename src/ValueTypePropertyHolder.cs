@@ -50,7 +50,7 @@ namespace torneTec.Visualization.PropertyGrid
                 // passed on as changes of this value.
                 if (value is ExpandablePropertyHolder)
                 {
-                    value.InternalValueChanged += new ValueChangeEventHandler(value_ValueChanged);
+                    value.InternalValueChanged += new ValueChangeEventHandler(Parent_InternalValueChanged);
                 }
             }
         }
@@ -60,7 +60,7 @@ namespace torneTec.Visualization.PropertyGrid
         /// </summary>
         /// <param name="sender">The source of the event.</param>
         /// <param name="eventArgs">The <see cref="ValueChangeEventArgs"/> instance containing the event data.</param>
-        private void value_ValueChanged(object sender, ValueChangeEventArgs eventArgs)
+        private void Parent_InternalValueChanged(object sender, ValueChangeEventArgs eventArgs)
         {
             NotifyPropertyValueChanged(this, new EventArgs());
         }
@@ -204,7 +204,7 @@ namespace torneTec.Visualization.PropertyGrid
             base.Dispose();
             if (Parent != null && Parent is ExpandablePropertyHolder)
             {
-                Parent.InternalValueChanged -= new ValueChangeEventHandler(value_ValueChanged);
+                Parent.InternalValueChanged -= new ValueChangeEventHandler(Parent_InternalValueChanged);
             }
         }
         #endregion
