@@ -48,8 +48,7 @@ namespace torneTec.Visualization.PropertyGrid
 		public bool GetExpandedState(object owningObject)
 		{
 			// owningObject is not used; one state is shared by every object.
-			bool ret = this.m_IsExpanded;
-			return ret;
+			return this.m_IsExpanded;
 		}
 
 		/// <summary>
