@@ -85,15 +85,15 @@ namespace torneTec.Visualization.PropertyGrid
 			}
 			else if (ButtonState == TableHeaderButtonState.Hot)
 			{
-				SolidBrush brush2 = new SolidBrush(ProfessionalColors.ButtonSelectedHighlight);
-				e.Graphics.FillRectangle(brush2, this.Bounds);
-				brush2.Dispose();
-				Pen pen2 = new Pen(ProfessionalColors.ButtonSelectedHighlightBorder);
-				Rectangle rect2 = Bounds;
-				rect2.Width -= 1;
-				rect2.Height -= 1;
-				e.Graphics.DrawRectangle(pen2, rect2);
-				pen2.Dispose();
+				SolidBrush brush = new SolidBrush(ProfessionalColors.ButtonSelectedHighlight);
+				e.Graphics.FillRectangle(brush, this.Bounds);
+				brush.Dispose();
+				Pen pen = new Pen(ProfessionalColors.ButtonSelectedHighlightBorder);
+				Rectangle rect = Bounds;
+				rect.Width -= 1;
+				rect.Height -= 1;
+				e.Graphics.DrawRectangle(pen, rect);
+				pen.Dispose();
 			}
 			if (Image != null)
 			{
