@@ -27,8 +27,8 @@ namespace torneTec.Visualization.PropertyGrid
             Draw3DBackground(g, r, selected);
             // A 12x12 glyph, 4 pixels in from the left and centred vertically; for a row 20 high
             // at Y=0 its top is 20/2-6=4.
-            Rectangle r2 = new Rectangle(r.X + 4, r.Y + (r.Height / 2) - 6, 12, 12);
-            DrawGlyph(g, r2, expanded, false);
+            Rectangle glyphBounds = new Rectangle(r.X + 4, r.Y + (r.Height / 2) - 6, 12, 12);
+            DrawGlyph(g, glyphBounds, expanded, false);
         }
         public static void Draw3DBackground(Graphics g, Rectangle r, bool selected)
         {
@@ -40,10 +40,10 @@ namespace torneTec.Visualization.PropertyGrid
             g.FillRectangle(lgb, r);
             if (selected)
             {
-                Rectangle r3 = r;
+                Rectangle borderBounds = r;
                 // One pixel shorter so the bottom edge of the dashed border stays inside the row.
-                r3.Height -= 1;
-                ControlPaint.DrawBorder(g, r3, Color.Black, ButtonBorderStyle.Dashed);
+                borderBounds.Height -= 1;
+                ControlPaint.DrawBorder(g, borderBounds, Color.Black, ButtonBorderStyle.Dashed);
             }
             lgb.Dispose();
         }
