@@ -16,16 +16,13 @@ namespace torneTec.Visualization.PropertyGrid
         {
             // Overloads without a font argument use SystemFonts.DefaultFont, not the grid font.
             TextFormatFlags textFormatFlags = TextFormatFlags.VerticalCenter;
-            Rectangle bounds = r;
-            TextRenderer.DrawText(g, text, SystemFonts.DefaultFont, bounds, foreColor, backColor, textFormatFlags);
+            TextRenderer.DrawText(g, text, SystemFonts.DefaultFont, r, foreColor, backColor, textFormatFlags);
         }
 
 
         public static void DrawString(Graphics g, Rectangle r, string text, Color foreColor, Color backColor, Font font, TextFormatFlags flags)
         {
-            TextFormatFlags textFormatFlags = flags;
-            Rectangle bounds = r;
-            TextRenderer.DrawText(g, text, font, bounds, foreColor, backColor, textFormatFlags);
+            TextRenderer.DrawText(g, text, font, r, foreColor, backColor, flags);
         }
 
         public static void DrawString(Graphics g, Rectangle r, string text, Color foreColor, Color backColor, bool wordWrap)
@@ -43,31 +40,26 @@ namespace torneTec.Visualization.PropertyGrid
                 // only centers vertically on single-line text.
                 textFormatFlags |= TextFormatFlags.SingleLine;
             }
-            Rectangle bounds = r;
-            TextRenderer.DrawText(g, text, SystemFonts.DefaultFont, bounds, foreColor, backColor, textFormatFlags);
+            TextRenderer.DrawText(g, text, SystemFonts.DefaultFont, r, foreColor, backColor, textFormatFlags);
         }
 
         public static void DrawString(Graphics g, Rectangle r, string text, Color foreColor, Font font)
         {
             TextFormatFlags textFormatFlags = TextFormatFlags.VerticalCenter;
-            Rectangle bounds = r;
             // No back color is passed, so this overload draws the text over whatever is already
             // painted in the cell.
-            TextRenderer.DrawText(g, text, font, bounds, foreColor, textFormatFlags);
+            TextRenderer.DrawText(g, text, font, r, foreColor, textFormatFlags);
         }
 
         public static void DrawString(Graphics g, Rectangle r, string text, Color foreColor, Color backColor, TextFormatFlags textFormat)
         {
-            TextFormatFlags textFormatFlags = textFormat;
-            Rectangle bounds = r;
-            TextRenderer.DrawText(g, text, SystemFonts.DefaultFont, bounds, foreColor, backColor, textFormatFlags);
+            TextRenderer.DrawText(g, text, SystemFonts.DefaultFont, r, foreColor, backColor, textFormat);
         }
 
         public static void DrawString(Graphics g, Rectangle r, string text, Color foreColor, Color backColor, Font font)
         {
             TextFormatFlags textFormatFlags = TextFormatFlags.VerticalCenter;
-            Rectangle bounds = r;
-            TextRenderer.DrawText(g, text, font, bounds, foreColor, backColor, textFormatFlags);
+            TextRenderer.DrawText(g, text, font, r, foreColor, backColor, textFormatFlags);
         }
 
         public static void DrawString(Graphics g, Rectangle r, string text, Color foreColor, Color backColor, bool wordWrap, Font font)
@@ -81,15 +73,12 @@ namespace torneTec.Visualization.PropertyGrid
             {
                 textFormatFlags |= TextFormatFlags.SingleLine;
             }
-            Rectangle bounds = r;
-            TextRenderer.DrawText(g, text, font, bounds, foreColor, backColor, textFormatFlags);
+            TextRenderer.DrawText(g, text, font, r, foreColor, backColor, textFormatFlags);
         }
 
         public static void DrawString(Graphics g, Rectangle r, string text, Color foreColor, Color backColor, TextFormatFlags textFormat, Font font)
         {
-            TextFormatFlags textFormatFlags = textFormat;
-            Rectangle bounds = r;
-            TextRenderer.DrawText(g, text, font, bounds, foreColor, backColor, textFormatFlags);
+            TextRenderer.DrawText(g, text, font, r, foreColor, backColor, textFormat);
         }
 
         public static void DrawString(Graphics g, Rectangle r, string text, Color foreColor, Color backColor, Font font, Point p)
