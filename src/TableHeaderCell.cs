@@ -169,21 +169,21 @@ namespace torneTec.Visualization.PropertyGrid
         /// </summary>
         public virtual int CompareTo(object obj)
         {
-            // obj must be a TableHeaderCell; any other type leaves cat null and the first access
+            // obj must be a TableHeaderCell; any other type leaves other null and the first access
             // throws.
-            TableHeaderCell cat=obj as TableHeaderCell;
+            TableHeaderCell other=obj as TableHeaderCell;
             
-            if (cat.SortOrderID.HasValue)
+            if (other.SortOrderID.HasValue)
             {
                 if (SortOrderID.HasValue)
                 {
                     // Larger IDs sort first: comparing ID 1 with ID 5 returns 1, so the cell with
                     // ID 5 comes before it.
-                    if (cat.SortOrderID > SortOrderID && cat.SortOrderID.HasValue && SortOrderID.HasValue)
+                    if (other.SortOrderID > SortOrderID && other.SortOrderID.HasValue && SortOrderID.HasValue)
                     {
                         return 1;
                     }
-                    else if (cat.SortOrderID == SortOrderID && cat.SortOrderID.HasValue && SortOrderID.HasValue)
+                    else if (other.SortOrderID == SortOrderID && other.SortOrderID.HasValue && SortOrderID.HasValue)
                     {
                         // Equal IDs return 0 without looking at Text, so their relative order is
                         // left to the sort algorithm.
@@ -198,7 +198,7 @@ namespace torneTec.Visualization.PropertyGrid
                 {
                     // Only the other cell has an ID: it goes first when the ID is above 0; an ID
                     // of 0 or below puts it after this cell.
-                    if (cat.SortOrderID > 0 && cat.SortOrderID.HasValue)
+                    if (other.SortOrderID > 0 && other.SortOrderID.HasValue)
                     {
                         return 1;
                     }
@@ -225,7 +225,7 @@ namespace torneTec.Visualization.PropertyGrid
             int teufel;
             // Text is compared with the culture-sensitive string comparison; a null Text here
             // throws.
-            teufel = Text.CompareTo(cat.Text);
+            teufel = Text.CompareTo(other.Text);
             return teufel;
         }
 
