@@ -222,11 +222,9 @@ namespace torneTec.Visualization.PropertyGrid
                     }
                 }
             }
-            int teufel;
             // Text is compared with the culture-sensitive string comparison; a null Text here
             // throws.
-            teufel = Text.CompareTo(other.Text);
-            return teufel;
+            return Text.CompareTo(other.Text);
         }
 
         public override void OnMouseEnter(System.EventArgs e)
