@@ -30,10 +30,10 @@ namespace torneTec.Visualization.PropertyGrid
 
         #region Constructors
 
-        public Row(RowPropertyHolder exp, IGridExpandable table, int index)
+        public Row(RowPropertyHolder rowHolder, IGridExpandable table, int index)
             : base(table.Core, table)
         {
-            m_RowHolder = exp;
+            m_RowHolder = rowHolder;
             m_ParentTable = table as Table;
             m_RowIndex = index;
 
@@ -56,13 +56,13 @@ namespace torneTec.Visualization.PropertyGrid
             m_Description.BackgroundColor = Core.ParentGrid.TableCellBackgroundColor;
 
             int index = 0;
-            foreach (BasePropertyHolder row in m_RowHolder.Childs)
+            foreach (BasePropertyHolder childProperty in m_RowHolder.Childs)
             {
-                if (row != null && row.IsBrowsable)
+                if (childProperty != null && childProperty.IsBrowsable)
                 {
-                    ValueItem cell = m_ParentTable.Core.ParentGrid.TypeFactory.GetValueItem(row);
+                    ValueItem cell = m_ParentTable.Core.ParentGrid.TypeFactory.GetValueItem(childProperty);
                     cell.BackgroundColor = Core.ParentGrid.TableCellBackgroundColor;
-                    cell.Property = row;
+                    cell.Property = childProperty;
                     cell.Core = m_ParentTable.Core;
                     cell.OwningItem = this;
                     cell.ContextMenuRequired += new ContextMenuRequiredHandler(cell_ContextMenuRequired);
