@@ -305,16 +305,16 @@ namespace torneTec.Visualization.PropertyGrid
 
 		public void SetSeperatorPosition(int index, int position)
 		{
-			int add = 0;
+			int precedingWidths = 0;
 
 			// Turns an absolute position into a relative one by taking off the widths of all
 			// anchors before this one.
 			for (int count =  index - 1; count >= 0; count--)
 			{
-				add += this.GetSeperatorPosition(count);
+				precedingWidths += this.GetSeperatorPosition(count);
 			}
 
-			this.SetSeperatorPositionRelative(index, position - add);
+			this.SetSeperatorPositionRelative(index, position - precedingWidths);
 		}
 
 		public void SetSeperatorPositionRelative(int index, int position)
