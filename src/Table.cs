@@ -95,9 +95,9 @@ namespace torneTec.Visualization.PropertyGrid
 
             // Column 0 is the row description column; its sort order of int.MaxValue is meant to
             // keep it in front when HeaderCells.Sort runs.
-            FirstTableHeaderCell dummyFirstHeaderCell = new FirstTableHeaderCell(this, Property.TableDisplayName, 0);
-            dummyFirstHeaderCell.SortOrderID = int.MaxValue;
-            this.HeaderCells.Add(dummyFirstHeaderCell);
+            FirstTableHeaderCell firstHeaderCell = new FirstTableHeaderCell(this, Property.TableDisplayName, 0);
+            firstHeaderCell.SortOrderID = int.MaxValue;
+            this.HeaderCells.Add(firstHeaderCell);
             Size textSize = TextRenderer.MeasureText(Property.TableDisplayName, Core.Font);
             int defaultWidth = 0;
             // A configured row description width wins over the measured caption width; both get 60
@@ -139,13 +139,13 @@ namespace torneTec.Visualization.PropertyGrid
                     headerCell.SortOrderID = sortOrderIndex;
                     HeaderCells.Add(headerCell);
 
-                    Size tempSize = TextRenderer.MeasureText(displayName, Core.Font);
+                    Size displayNameSize = TextRenderer.MeasureText(displayName, Core.Font);
                     int defWidth = Property.GetDefaultWidth(pdesc.Name);
                     // A default width of -1 means none is configured; the measured display name
                     // plus 4 pixels is used instead.
                     if (defWidth == -1)
                     {
-                        defWidth = tempSize.Width + 4;
+                        defWidth = displayNameSize.Width + 4;
                     }
                     headerCell.DefaultWidth = defWidth;
                     headerCellIndex++;
@@ -682,10 +682,10 @@ namespace torneTec.Visualization.PropertyGrid
                 result = this;
                 foreach (TableHeaderCell headerCell in HeaderCells)
                 {
-                    IGridItem temp = headerCell.QueryHitPoint(x, y);
-                    if (temp != null)
+                    IGridItem hitItem = headerCell.QueryHitPoint(x, y);
+                    if (hitItem != null)
                     {
-                        result = temp;
+                        result = hitItem;
                         break;
                     }
                 }
@@ -693,10 +693,10 @@ namespace torneTec.Visualization.PropertyGrid
                 {
                     foreach (Row row in Childs)
                     {
-                        IGridItem temp = row.QueryHitPoint(x, y);
-                        if (temp != null)
+                        IGridItem hitItem = row.QueryHitPoint(x, y);
+                        if (hitItem != null)
                         {
-                            result = temp;
+                            result = hitItem;
                             break;
                         }
                     }
@@ -743,10 +743,10 @@ namespace torneTec.Visualization.PropertyGrid
             // The current seperator region is kept and restored after Initialize, so column
             // positions survive the rebuild; the region created by InitializeSeperators is
             // discarded, and the move handlers it took off the kept region are put back.
-            SeperatorRegion sp = null;
+            SeperatorRegion keptSeperators = null;
             if (Seperators != null)
             {
-                sp = Seperators;
+                keptSeperators = Seperators;
             }
             RemoveAllSperators();
             Childs.Clear();
@@ -758,9 +758,9 @@ namespace torneTec.Visualization.PropertyGrid
             }
             InitializeSeperators();
             Initialize();
-            if (sp != null)
+            if (keptSeperators != null)
             {
-                Seperators = sp;
+                Seperators = keptSeperators;
                 Seperators.EndSeperatorMove += new EventHandler(SeperatorRegion_EndSeperatorMove);
                 Seperators.StartSeperatorMove += new EventHandler(SeperatorRegion_StartSeperatorMove);
             }
