@@ -832,27 +832,27 @@ namespace torneTec.Visualization.PropertyGrid
                 }
                 Rectangle b = value;
                 b.Height = Core.CellHeight;
-                Rectangle rp = b;
+                Rectangle rowBounds = b;
                 if (IsExpanded)
                 {
-                    rp.Y += Core.CellHeight;
+                    rowBounds.Y += Core.CellHeight;
                 }
                 // Rows start after the left border and, when expanded, below the header row.
-                rp.X += LeftBorderSize;
-                rp.Width -= LeftBorderSize;
+                rowBounds.X += LeftBorderSize;
+                rowBounds.Width -= LeftBorderSize;
                 if (IsExpanded)
                 {
                     foreach (GridBaseItem child in Childs)
                     {
-                        child.Bounds = new Rectangle(rp.X - horOffset, rp.Y, rp.Width, rp.Height);
-                        rp.Y = rp.Y + child.Bounds.Height;
+                        child.Bounds = new Rectangle(rowBounds.X - horOffset, rowBounds.Y, rowBounds.Width, rowBounds.Height);
+                        rowBounds.Y = rowBounds.Y + child.Bounds.Height;
                     }
                 }
                 
 
                 // Height is the sum of rows plus header; a collapsed table reserves one row, and
                 // an editable table reserves one more row for the add line.
-                b.Height = rp.Y - value.Y;
+                b.Height = rowBounds.Y - value.Y;
                 if (!IsExpanded)
                 {
                     b.Height += Core.CellHeight;
@@ -865,10 +865,10 @@ namespace torneTec.Visualization.PropertyGrid
                 if (Childs.Count != 0 && IsExpanded && HeaderCells.Count != 1)
                 {
                     Row firstRow = Childs[0] as Row;
-                    Rectangle shouldBounds = Bounds;
-                    if (shouldBounds.Width != 0)
+                    Rectangle currentBounds = Bounds;
+                    if (currentBounds.Width != 0)
                     {
-                        Rectangle temp = Childs[Childs.Count - 1].Bounds;
+                        Rectangle lastRowBounds = Childs[Childs.Count - 1].Bounds;
                         Rectangle rowDescbounds = firstRow.Description.Bounds;
                         Rectangle firstCellBounds=Rectangle.Empty;
                         if (firstRow.Cells.Count != 0)
@@ -877,10 +877,10 @@ namespace torneTec.Visualization.PropertyGrid
                         }
                         // The gap between the end of the row description and the first cell is
                         // added to the right edge used to decide whether a scroll bar is needed.
-                        int rowDiffXl = (rowDescbounds.X + rowDescbounds.Width + 1) - (firstCellBounds.X);
-                        if (temp.Width != 0)
+                        int descriptionGap = (rowDescbounds.X + rowDescbounds.Width + 1) - (firstCellBounds.X);
+                        if (lastRowBounds.Width != 0)
                         {
-                            int right = temp.Width + temp.X + rowDiffXl;
+                            int right = lastRowBounds.Width + lastRowBounds.X + descriptionGap;
                             // Example: with a last row ending at 900, a gap of 1, no offset and a
                             // client width of 800, the right edge 901 exceeds 800 and a scroll bar
                             // row is added.
@@ -891,32 +891,32 @@ namespace torneTec.Visualization.PropertyGrid
                                     updateScroll = true;
                                 }
                                 b.Height += Core.CellHeight;
-                                Rectangle vBounds = new Rectangle(b.X + LeftBorderSize + 1,
+                                Rectangle scrollBarBounds = new Rectangle(b.X + LeftBorderSize + 1,
                                 b.Y + b.Height - Core.CellHeight + 1,
                                 b.Width - LeftBorderSize - 1, Core.CellHeight - 2);
                                 // When the scroll bar row falls below the visible client area
                                 // while the table body is still visible, the bar is pinned to the
                                 // bottom of the client area.
-                                if (Core.ClientRectangle.Height < vBounds.Y + Core.CellHeight)
+                                if (Core.ClientRectangle.Height < scrollBarBounds.Y + Core.CellHeight)
                                 {
                                     Rectangle testRect = b;
                                     testRect.Y += Core.CellHeight * 2;
                                     testRect.Height -= Core.CellHeight * 2;
                                     if (testRect.IntersectsWith(Core.ClientRectangle))
                                     {
-                                        vBounds.Y = Core.ClientRectangle.Height - vBounds.Height;
+                                        scrollBarBounds.Y = Core.ClientRectangle.Height - scrollBarBounds.Height;
                                     }
                                 }
                                 if (ScrollBar != null)
                                 {
-                                    if (vBounds.IntersectsWith(HeaderCells[0].Bounds))
+                                    if (scrollBarBounds.IntersectsWith(HeaderCells[0].Bounds))
                                     {
                                         ScrollBar.Visible = false;
                                     }
-                                    ScrollBar.Bounds = vBounds;
+                                    ScrollBar.Bounds = scrollBarBounds;
                                     if (!ScrollBar.Visible)
                                     {
-                                        ScrollBar.Visible = !vBounds.IntersectsWith(HeaderCells[0].Bounds);
+                                        ScrollBar.Visible = !scrollBarBounds.IntersectsWith(HeaderCells[0].Bounds);
                                         // A bar over the header stays hidden, and setting Visible
                                         // can stay false while the control is not shown, so no
                                         // scroll update is requested in either case.
@@ -932,17 +932,17 @@ namespace torneTec.Visualization.PropertyGrid
                                         ScrollBar.LargeChange = Math.Max(1, Core.InternalClientRectangle.Width);
                                         ScrollBar.SmallChange = 1;
                                         
-                                        int descripAdR = horOffset + Core.InternalClientRectangle.Width;
+                                        int visibleRight = horOffset + Core.InternalClientRectangle.Width;
                                         {
                                             // When the content is narrower than the visible area
                                             // at the current offset, the value is pulled back so
                                             // no empty space is scrolled into view, clamped to
                                             // Minimum and Maximum.
-                                            if (right < descripAdR - 1)
+                                            if (right < visibleRight - 1)
                                             {
-                                                int descripTextOffset = horOffset + (right - (descripAdR));
+                                                int pulledBackValue = horOffset + (right - (visibleRight));
                                                 ScrollBar.Value = Math.Min(ScrollBar.Maximum,
-                                                    Math.Max(ScrollBar.Minimum, descripTextOffset));
+                                                    Math.Max(ScrollBar.Minimum, pulledBackValue));
                                             }
                                         }
                                     }
