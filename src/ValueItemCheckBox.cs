@@ -24,104 +24,104 @@ namespace torneTec.Visualization.PropertyGrid
         public override void Draw(PaintEventArgs e)
         {
             this.DrawBackground(e, this.Bounds);
-            object obj2 = base.Property.Value;
+            object value = base.Property.Value;
             bool isReadOnly = base.Property.IsReadOnly;
-            Rectangle empty = Rectangle.Empty;
+            Rectangle checkBoxBounds = Rectangle.Empty;
             // The box rectangle stays empty when the cell height equals the box size. Example:
             // height 20 gives Y = Bounds.Y + (20 - 14) / 2 + 1 = Bounds.Y + 4.
             if (this.Bounds.Height != this.m_DefaultCheckBoxSize)
             {
-                empty = new Rectangle(this.Bounds.X + 2, this.Bounds.Y + ((this.Bounds.Height - this.m_DefaultCheckBoxSize) / 2) + 1, this.m_DefaultCheckBoxSize, this.m_DefaultCheckBoxSize);
+                checkBoxBounds = new Rectangle(this.Bounds.X + 2, this.Bounds.Y + ((this.Bounds.Height - this.m_DefaultCheckBoxSize) / 2) + 1, this.m_DefaultCheckBoxSize, this.m_DefaultCheckBoxSize);
             }
             Rectangle r = this.Bounds;
             r.X += this.m_DefaultCheckBoxSize + 5;
             // Drawing is skipped entirely when the cell is narrower than the box plus a two pixel
             // margin.
-            if (this.Bounds.Width >= (empty.Width + 2))
+            if (this.Bounds.Width >= (checkBoxBounds.Width + 2))
             {
                 // A dirty property first gets an inactive frame; the state drawing below paints
                 // over it.
                 if (base.Property.IsDirty)
                 {
-                    ControlPaint.DrawCheckBox(e.Graphics, empty, ButtonState.Inactive);
+                    ControlPaint.DrawCheckBox(e.Graphics, checkBoxBounds, ButtonState.Inactive);
                 }
-                if (obj2 != null)
+                if (value != null)
                 {
                     // The value is unboxed as bool, so a non-null value of any other type throws
                     // here.
-                    if (((bool)obj2) == true)
+                    if (((bool)value) == true)
                     {
                         if (Application.RenderWithVisualStyles)
                         {
-                            VisualStyleRenderer renderer2;
+                            VisualStyleRenderer renderer;
                             if (isReadOnly)
                             {
-                                renderer2 = new VisualStyleRenderer(VisualStyleElement.Button.CheckBox.CheckedDisabled);
+                                renderer = new VisualStyleRenderer(VisualStyleElement.Button.CheckBox.CheckedDisabled);
                             }
                             else if (this.IsPressed)
                             {
-                                renderer2 = new VisualStyleRenderer(VisualStyleElement.Button.CheckBox.CheckedPressed);
+                                renderer = new VisualStyleRenderer(VisualStyleElement.Button.CheckBox.CheckedPressed);
                             }
                             else if (this.IsHot)
                             {
-                                renderer2 = new VisualStyleRenderer(VisualStyleElement.Button.CheckBox.CheckedHot);
+                                renderer = new VisualStyleRenderer(VisualStyleElement.Button.CheckBox.CheckedHot);
                             }
                             else
                             {
-                                renderer2 = new VisualStyleRenderer(VisualStyleElement.Button.CheckBox.CheckedNormal);
+                                renderer = new VisualStyleRenderer(VisualStyleElement.Button.CheckBox.CheckedNormal);
                             }
-                            renderer2.DrawBackground(e.Graphics, empty);
+                            renderer.DrawBackground(e.Graphics, checkBoxBounds);
                         }
                         else if (base.Property.IsReadOnly)
                         {
-                            ControlPaint.DrawCheckBox(e.Graphics, empty, ButtonState.Checked | ButtonState.Inactive);
+                            ControlPaint.DrawCheckBox(e.Graphics, checkBoxBounds, ButtonState.Checked | ButtonState.Inactive);
                         }
                         else
                         {
                             if (this.IsPressed)
                             {
-                                ControlPaint.DrawCheckBox(e.Graphics, empty, ButtonState.Checked | ButtonState.Pushed);
+                                ControlPaint.DrawCheckBox(e.Graphics, checkBoxBounds, ButtonState.Checked | ButtonState.Pushed);
                             }
                             else
                             {
-                                ControlPaint.DrawCheckBox(e.Graphics, empty, ButtonState.Checked);
+                                ControlPaint.DrawCheckBox(e.Graphics, checkBoxBounds, ButtonState.Checked);
                             }
                         }
                     }
-                    if (((bool)obj2) == false)
+                    if (((bool)value) == false)
                     {
                         if (Application.RenderWithVisualStyles)
                         {
-                            VisualStyleRenderer renderer3;
+                            VisualStyleRenderer renderer;
                             if (base.Property.IsReadOnly)
                             {
-                                renderer3 = new VisualStyleRenderer(VisualStyleElement.Button.CheckBox.UncheckedDisabled);
+                                renderer = new VisualStyleRenderer(VisualStyleElement.Button.CheckBox.UncheckedDisabled);
                             }
                             else if (this.IsPressed)
                             {
-                                renderer3 = new VisualStyleRenderer(VisualStyleElement.Button.CheckBox.UncheckedPressed);
+                                renderer = new VisualStyleRenderer(VisualStyleElement.Button.CheckBox.UncheckedPressed);
                             }
                             else if (this.IsHot)
                             {
-                                renderer3 = new VisualStyleRenderer(VisualStyleElement.Button.CheckBox.UncheckedHot);
+                                renderer = new VisualStyleRenderer(VisualStyleElement.Button.CheckBox.UncheckedHot);
                             }
                             else
                             {
-                                renderer3 = new VisualStyleRenderer(VisualStyleElement.Button.CheckBox.UncheckedNormal);
+                                renderer = new VisualStyleRenderer(VisualStyleElement.Button.CheckBox.UncheckedNormal);
                             }
-                            renderer3.DrawBackground(e.Graphics, empty);
+                            renderer.DrawBackground(e.Graphics, checkBoxBounds);
                         }
                         else if (base.Property.IsReadOnly)
                         {
-                            ControlPaint.DrawCheckBox(e.Graphics, empty, ButtonState.Inactive);
+                            ControlPaint.DrawCheckBox(e.Graphics, checkBoxBounds, ButtonState.Inactive);
                         }
                         else if (this.IsPressed)
                         {
-                            ControlPaint.DrawCheckBox(e.Graphics, empty, ButtonState.Pushed);
+                            ControlPaint.DrawCheckBox(e.Graphics, checkBoxBounds, ButtonState.Pushed);
                         }
                         else
                         {
-                            ControlPaint.DrawCheckBox(e.Graphics, empty, ButtonState.Normal);
+                            ControlPaint.DrawCheckBox(e.Graphics, checkBoxBounds, ButtonState.Normal);
                         }
                     }
                     // Returning here keeps the mixed state drawing below for null values only.
@@ -130,28 +130,28 @@ namespace torneTec.Visualization.PropertyGrid
                 // Null value: the mixed (indeterminate) glyph stands for "no single value".
                 if (Application.RenderWithVisualStyles)
                 {
-                    VisualStyleRenderer renderer4;
+                    VisualStyleRenderer renderer;
                     if (base.Property.IsReadOnly)
                     {
-                        renderer4 = new VisualStyleRenderer(VisualStyleElement.Button.CheckBox.MixedDisabled);
+                        renderer = new VisualStyleRenderer(VisualStyleElement.Button.CheckBox.MixedDisabled);
                     }
                     else if (this.IsPressed)
                     {
-                        renderer4 = new VisualStyleRenderer(VisualStyleElement.Button.CheckBox.MixedPressed);
+                        renderer = new VisualStyleRenderer(VisualStyleElement.Button.CheckBox.MixedPressed);
                     }
                     else
                     {
-                        renderer4 = new VisualStyleRenderer(VisualStyleElement.Button.CheckBox.MixedNormal);
+                        renderer = new VisualStyleRenderer(VisualStyleElement.Button.CheckBox.MixedNormal);
                     }
-                    renderer4.DrawBackground(e.Graphics, empty);
+                    renderer.DrawBackground(e.Graphics, checkBoxBounds);
                 }
                 else if (base.Property.IsReadOnly)
                 {
-                    ControlPaint.DrawCheckBox(e.Graphics, empty, ButtonState.Inactive);
+                    ControlPaint.DrawCheckBox(e.Graphics, checkBoxBounds, ButtonState.Inactive);
                 }
                 else
                 {
-                    ControlPaint.DrawCheckBox(e.Graphics, empty, ButtonState.Inactive);
+                    ControlPaint.DrawCheckBox(e.Graphics, checkBoxBounds, ButtonState.Inactive);
                 }
             }
         }
