@@ -70,8 +70,7 @@ namespace torneTec.Visualization.PropertyGrid
             base.OnMouseDown(e);
             if (this.EditControl != null)
             {
-                Point p = e.Location;
-                int X = p.X - this.Bounds.X;
+                int X = e.Location.X - this.Bounds.X;
                 int Y = e.Location.Y - this.Bounds.Y;
                 if (this.EditControl.GetType() == typeof(DoubleSpinButtonEditControl))
                 {
