@@ -211,7 +211,7 @@ namespace torneTec.Visualization.PropertyGrid
 
         Control IParentWindow.Parent
         {
-            get { return this.Core as Control; }
+            get { return this.Core; }
         }
 
         #endregion
