@@ -19,7 +19,7 @@ namespace torneTec.Visualization.PropertyGrid
             // draw rectangle (=cell)
             DrawBackground(e, this.Bounds);
 
-            bool read = Property.IsReadOnly;
+            bool isReadOnly = Property.IsReadOnly;
             System.Drawing.Rectangle selected = new System.Drawing.Rectangle(Bounds.X + 2, Bounds.Y + 1, 19, Bounds.Height - 3);
             System.Drawing.Point[] triangle
                 = new System.Drawing.Point[3] { new System.Drawing.Point(selected.X + selected.Width + 3, selected.Y + 5),
@@ -32,9 +32,9 @@ namespace torneTec.Visualization.PropertyGrid
                 if (Property.IsDirty)
                 {
                     // white    ..... invalid
-                    XGridRenderer.DrawColorRectangle(e.Graphics, selected, System.Drawing.Color.White, read);
+                    XGridRenderer.DrawColorRectangle(e.Graphics, selected, System.Drawing.Color.White, isReadOnly);
                     // only draw, if not read only
-                    if (!read)
+                    if (!isReadOnly)
                     {
                         // draw ? in white box
                         e.Graphics.DrawString("?", this.Core.Font, System.Drawing.Brushes.Gray, new System.Drawing.Point(selected.X + 4, selected.Y + 1));
@@ -44,32 +44,32 @@ namespace torneTec.Visualization.PropertyGrid
                 else if (Property.Value != null)
                 {
                     System.Drawing.Color rgbValue = (System.Drawing.Color)Property.Value;
-                    XGridRenderer.DrawColorRectangle(e.Graphics, selected, rgbValue, read);
+                    XGridRenderer.DrawColorRectangle(e.Graphics, selected, rgbValue, isReadOnly);
                 }
 
-                System.Drawing.Pen borderBrush = null;
+                System.Drawing.Pen borderPen = null;
 
                 // draw read only triangle
-                if (read)
+                if (isReadOnly)
                 {
-                    borderBrush = new System.Drawing.Pen(System.Drawing.Brushes.Gray);
-                    borderBrush.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
+                    borderPen = new System.Drawing.Pen(System.Drawing.Brushes.Gray);
+                    borderPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
 
-                    e.Graphics.DrawLine(borderBrush, triangle[0], triangle[1]);
-                    e.Graphics.DrawLine(borderBrush, triangle[1], triangle[2]);
-                    e.Graphics.DrawLine(borderBrush, triangle[2], triangle[0]);
+                    e.Graphics.DrawLine(borderPen, triangle[0], triangle[1]);
+                    e.Graphics.DrawLine(borderPen, triangle[1], triangle[2]);
+                    e.Graphics.DrawLine(borderPen, triangle[2], triangle[0]);
 
                 }
                 else
                 {
-                    borderBrush = new System.Drawing.Pen(System.Drawing.SystemColors.ControlText);
+                    borderPen = new System.Drawing.Pen(System.Drawing.SystemColors.ControlText);
                     // fill triangle
                     e.Graphics.FillPolygon(System.Drawing.Brushes.Gray, triangle);
                 }
 
 
                 // Both branches assign the pen, so it is never null at this point.
-                borderBrush.Dispose();
+                borderPen.Dispose();
             }
         }
 
