@@ -79,8 +79,8 @@ namespace torneTec.Visualization.PropertyGrid
 				{
 					// The provider gets the grid as its parent control and this cell as its host
 					// each time the grid is assigned; Core is expected to be a Control.
-					this.m_OwnerDrawCell.ParentControl=(Control)this.Core;
-					this.m_OwnerDrawCell.Cell=(IPropertyGridCell)this;
+					this.m_OwnerDrawCell.ParentControl=this.Core;
+					this.m_OwnerDrawCell.Cell=this;
 				}
 			}
 		}
