@@ -170,10 +170,10 @@ namespace torneTec.Visualization.PropertyGrid
 		{
 			// Key-press handling is optional: only providers implementing the extended interface
 			// receive it.
-			IGridCellContentProvider2 v = OwnDrawCell as IGridCellContentProvider2;
-			if(v != null)
+			IGridCellContentProvider2 extendedProvider = OwnDrawCell as IGridCellContentProvider2;
+			if(extendedProvider != null)
 			{
-				v.OnKeyPress(e);
+				extendedProvider.OnKeyPress(e);
 			}
 			if (!e.Handled)
 			{
