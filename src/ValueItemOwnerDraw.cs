@@ -79,8 +79,8 @@ namespace torneTec.Visualization.PropertyGrid
 				{
 					// The provider gets the grid as its parent control and this cell as its host
 					// each time the grid is assigned; Core is expected to be a Control.
-					this.m_OwnerDrawCell.ParentControl=(Control)this.Core;
-					this.m_OwnerDrawCell.Cell=(IPropertyGridCell)this;
+					this.m_OwnerDrawCell.ParentControl=this.Core;
+					this.m_OwnerDrawCell.Cell=this;
 				}
 			}
 		}
@@ -170,10 +170,10 @@ namespace torneTec.Visualization.PropertyGrid
 		{
 			// Key-press handling is optional: only providers implementing the extended interface
 			// receive it.
-			IGridCellContentProvider2 v = OwnDrawCell as IGridCellContentProvider2;
-			if(v != null)
+			IGridCellContentProvider2 extendedProvider = OwnDrawCell as IGridCellContentProvider2;
+			if(extendedProvider != null)
 			{
-				v.OnKeyPress(e);
+				extendedProvider.OnKeyPress(e);
 			}
 			if (!e.Handled)
 			{
