@@ -38,24 +38,24 @@ namespace torneTec.Visualization.PropertyGrid
                 switch (this.TypeCode)
                 {
                     case TypeCode.SByte:
-                        m_NumericUpDown.MinValue = new Decimal(-128);
-                        m_NumericUpDown.MaxValue = new Decimal(127);
+                        m_NumericUpDown.MinValue = new Decimal(SByte.MinValue);
+                        m_NumericUpDown.MaxValue = new Decimal(SByte.MaxValue);
                         break;
                     case TypeCode.Byte:
                         m_NumericUpDown.MinValue = new Decimal(0);
-                        m_NumericUpDown.MaxValue = new Decimal(255);
+                        m_NumericUpDown.MaxValue = new Decimal(Byte.MaxValue);
                         break;
                     case TypeCode.Int16:
-                        m_NumericUpDown.MinValue = new Decimal(-32768);
-                        m_NumericUpDown.MaxValue = new Decimal(32767);
+                        m_NumericUpDown.MinValue = new Decimal(Int16.MinValue);
+                        m_NumericUpDown.MaxValue = new Decimal(Int16.MaxValue);
                         break;
                     case TypeCode.UInt16:
                         m_NumericUpDown.MinValue = new Decimal(0);
-                        m_NumericUpDown.MaxValue = new Decimal(65535);
+                        m_NumericUpDown.MaxValue = new Decimal(UInt16.MaxValue);
                         break;
                     case TypeCode.UInt32:
                         m_NumericUpDown.MinValue = new Decimal(0);
-                        m_NumericUpDown.MaxValue = new Decimal(4294967295);
+                        m_NumericUpDown.MaxValue = new Decimal(UInt32.MaxValue);
                         break;
                     case TypeCode.Int64:
                         m_NumericUpDown.MinValue = new Decimal(Int64.MinValue);
