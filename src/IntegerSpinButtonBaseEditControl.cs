@@ -192,13 +192,13 @@ namespace torneTec.Visualization.PropertyGrid
                             case DisplayFormat.Binary:
                                 // Binary allows only 0 and 1 from either the top row or the
                                 // keypad, plus Backspace.
-                                if (!((48 <= (int)e.KeyCode && 49 >= (int)e.KeyCode) || (96 <= (int)e.KeyCode && 97 >= (int)e.KeyCode) || (Keys.Back == e.KeyCode)))
+                                if (!((Keys.D0 <= e.KeyCode && Keys.D1 >= e.KeyCode) || (Keys.NumPad0 <= e.KeyCode && Keys.NumPad1 >= e.KeyCode) || (Keys.Back == e.KeyCode)))
                                 {
                                     m_InvalidCharEntered = true;
                                 }
                         break;
                             case DisplayFormat.Hex:
-                                if (!((48 <= (int)e.KeyCode && 57 >= (int)e.KeyCode) || (65 <= (int)e.KeyCode && 70 >= (int)e.KeyCode) || (96 <= (int)e.KeyCode && 105 >= (int)e.KeyCode) || (Keys.Back == e.KeyCode)))
+                                if (!((Keys.D0 <= e.KeyCode && Keys.D9 >= e.KeyCode) || (Keys.A <= e.KeyCode && Keys.F >= e.KeyCode) || (Keys.NumPad0 <= e.KeyCode && Keys.NumPad9 >= e.KeyCode) || (Keys.Back == e.KeyCode)))
                                 {
                                     m_InvalidCharEntered = true;
                                 }
@@ -206,7 +206,7 @@ namespace torneTec.Visualization.PropertyGrid
                             case DisplayFormat.Decimal:
                                 // Decimal also accepts both minus keys so negative values can be
                                 // typed.
-                                if (!((48 <= (int)e.KeyCode && 57 >= (int)e.KeyCode) || (96 <= (int)e.KeyCode && 105 >= (int)e.KeyCode) || (Keys.Back == e.KeyCode) || (Keys.OemMinus == e.KeyCode) || (Keys.Subtract == e.KeyCode)))
+                                if (!((Keys.D0 <= e.KeyCode && Keys.D9 >= e.KeyCode) || (Keys.NumPad0 <= e.KeyCode && Keys.NumPad9 >= e.KeyCode) || (Keys.Back == e.KeyCode) || (Keys.OemMinus == e.KeyCode) || (Keys.Subtract == e.KeyCode)))
                                 {
                                     m_InvalidCharEntered = true;
                                 }
