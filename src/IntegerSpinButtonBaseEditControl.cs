@@ -88,12 +88,12 @@ namespace torneTec.Visualization.PropertyGrid
 
                 this.Controls.Add(m_ValueBox);
 
-                IConvertible xpNum = holder.Value as IConvertible;
-                if (xpNum != null)
+                IConvertible convertibleValue = holder.Value as IConvertible;
+                if (convertibleValue != null)
                 {
                     // The type code fixes the bit width used later for two's-complement folding
                     // and for the spin range.
-                    m_TypeCode = xpNum.GetTypeCode();
+                    m_TypeCode = convertibleValue.GetTypeCode();
                 }
 
                 // Without the attribute the box stays in Decimal format.
