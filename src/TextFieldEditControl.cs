@@ -115,7 +115,7 @@ namespace torneTec.Visualization.PropertyGrid
         {
             if (PropertyHolder != null)
             {
-                BasePropertyHolder item = (BasePropertyHolder)PropertyHolder;
+                BasePropertyHolder item = PropertyHolder;
                 if (item.PropertyType == typeof(String))
                 {
                     // A null value, of a string or of any other type, gives empty text.
@@ -153,8 +153,7 @@ namespace torneTec.Visualization.PropertyGrid
         {
             textBox.Focus();
             textBox.DeselectAll();
-            Point p = point;
-            int pos = textBox.GetCharIndexFromPosition(p);
+            int pos = textBox.GetCharIndexFromPosition(point);
             // A click beyond the last character maps to the last index, so the caret moves to the
             // end.
             if (pos == (textBox.Text.Length - 1) )
@@ -198,8 +197,7 @@ namespace torneTec.Visualization.PropertyGrid
         {
             if (PropertyHolder.Converter.CanConvertTo(typeof(string)))
             {
-                string value = PropertyHolder.Converter.ConvertToString(PropertyHolder.Value);
-                textBox.Text = value;
+                textBox.Text = PropertyHolder.Converter.ConvertToString(PropertyHolder.Value);
             }
             else
             {
@@ -310,8 +308,7 @@ namespace torneTec.Visualization.PropertyGrid
                 {
                     try
                     {
-                        object val = PropertyHolder.Converter.ConvertFromString(this.TextBox.Text);
-                        PropertyHolder.Value = val;
+                        PropertyHolder.Value = PropertyHolder.Converter.ConvertFromString(this.TextBox.Text);
                         // An expandable row builds its child rows again, over the new value.
                         ExpandableItem item = OwningValueItem.OwningItem as ExpandableItem;
                         if (item != null)
@@ -339,8 +336,7 @@ namespace torneTec.Visualization.PropertyGrid
         {
             // Uses the converter's string form instead of ToString, so it can be parsed back by
             // WriteValue.
-            string value = PropertyHolder.Converter.ConvertToString(PropertyHolder.Value);
-            this.TextBox.Text = value;
+            this.TextBox.Text = PropertyHolder.Converter.ConvertToString(PropertyHolder.Value);
         }
     }
 }
