@@ -115,15 +115,15 @@ namespace torneTec.Visualization.PropertyGrid
         {
             if (PropertyHolder != null)
             {
-                BasePropertyHolder item = PropertyHolder;
-                if (item.PropertyType == typeof(String))
+                BasePropertyHolder holder = PropertyHolder;
+                if (holder.PropertyType == typeof(String))
                 {
                     // A null value, of a string or of any other type, gives empty text.
-                    textBox.Text = (string)item.Value;
+                    textBox.Text = (string)holder.Value;
                 }
                 else
                 {
-                    textBox.Text = Convert.ToString(item.Value);
+                    textBox.Text = Convert.ToString(holder.Value);
                 }
             }
         }
