@@ -88,12 +88,12 @@ namespace torneTec.Visualization.PropertyGrid
             set { m_ValueChanged = value; }
         }
 
-        private bool m_Initialize;
+        private bool m_EncapsulateValueWrite;
 
         private bool EncapsulateValueWrite
         {
-            get { return m_Initialize; }
-            set { m_Initialize = value; }
+            get { return m_EncapsulateValueWrite; }
+            set { m_EncapsulateValueWrite = value; }
         }
 
         private ComboBox m_ComboBox;
