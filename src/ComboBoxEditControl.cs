@@ -118,11 +118,11 @@ namespace torneTec.Visualization.PropertyGrid
 
         private void ComboBox_DrawItem(object sender, DrawItemEventArgs e)
         {
-            using (SolidBrush FORECOLOR = new SolidBrush(e.ForeColor))
+            using (SolidBrush foreBrush = new SolidBrush(e.ForeColor))
             {
-                using (SolidBrush BGCOLOR = new SolidBrush(e.BackColor))
+                using (SolidBrush backBrush = new SolidBrush(e.BackColor))
                 {
-                    e.Graphics.FillRectangle(BGCOLOR, e.Bounds);
+                    e.Graphics.FillRectangle(backBrush, e.Bounds);
                     if (e.Index >= 0 &&
                         e.Index <= m_ComboBox.Items.Count)
                     {
@@ -130,7 +130,7 @@ namespace torneTec.Visualization.PropertyGrid
                         rect.Y -= 1;
                         rect.Height += 1;
                         e.Graphics.DrawString(m_ComboBox.Items[e.Index].ToString(), 
-                            e.Font, FORECOLOR, rect);
+                            e.Font, foreBrush, rect);
                     }
                 }
             }
