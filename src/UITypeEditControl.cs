@@ -63,14 +63,14 @@ namespace torneTec.Visualization.PropertyGrid
 				// and the cell stays usable.
 				try
 				{
-                    object o = PropertyHolder.Value;
-                    if (o == null)
+                    object value = PropertyHolder.Value;
+                    if (value == null)
                     {
-                        m_TextBox.Text = GetDisplayString(o);
+                        m_TextBox.Text = GetDisplayString(value);
                     }
                     else
                     {
-                        m_TextBox.Text = GetDisplayString(o);
+                        m_TextBox.Text = GetDisplayString(value);
                     }
 				}
 				catch
@@ -413,10 +413,10 @@ namespace torneTec.Visualization.PropertyGrid
 			// The button is as wide as the text "..." plus one pixel, right-aligned with a 2px
 			// margin, and one pixel shorter than the cell. Example: "..." measuring 12 wide in a
 			// 200-wide cell gives x=186, width 13.
-			Size newSize = TextRenderer.MeasureText("...",this.Core.Font);
-            this.m_ComboBoxRectangle = new Rectangle(Bounds.Width - newSize.Width - 2,
+			Size textSize = TextRenderer.MeasureText("...",this.Core.Font);
+            this.m_ComboBoxRectangle = new Rectangle(Bounds.Width - textSize.Width - 2,
                                                        0,
-                                                       newSize.Width + 1,
+                                                       textSize.Width + 1,
                                                        this.Core.CellHeight - 1);
             if (m_TextBox != null)
             {
@@ -687,8 +687,8 @@ namespace torneTec.Visualization.PropertyGrid
             // other rows always open it.
             if (this.Core.CallPopUpContainer)
             {
-                SimpleItem item1 = this.Core.SelectedItem as SimpleItem;
-                if (item1 != null)
+                SimpleItem simpleItem = this.Core.SelectedItem as SimpleItem;
+                if (simpleItem != null)
                 {
                     CallUITypeEditor();
                     this.Core.CallPopUpContainer = false;
@@ -696,11 +696,11 @@ namespace torneTec.Visualization.PropertyGrid
                 }
                 else
                 {
-                    ExpandableItem item2 = this.Core.SelectedItem as ExpandableItem;
-                    if (item2 != null)
+                    ExpandableItem expandableItem = this.Core.SelectedItem as ExpandableItem;
+                    if (expandableItem != null)
                     {
-                        ValueItemUIType itemVal = item2.ValueItem as ValueItemUIType;
-                        if (itemVal != null)
+                        ValueItemUIType uiTypeValueItem = expandableItem.ValueItem as ValueItemUIType;
+                        if (uiTypeValueItem != null)
                         {
                             CallUITypeEditor();
                             this.Core.CallPopUpContainer = false;
@@ -759,10 +759,10 @@ namespace torneTec.Visualization.PropertyGrid
                         {
                             // The changed flag is never cleared, so each later write converts and
                             // assigns the text again.
-                            object nodes1 = PropertyHolder.Converter.ConvertFromString(str);
-                            if (nodes1 != null)
+                            object value = PropertyHolder.Converter.ConvertFromString(str);
+                            if (value != null)
                             {
-                                PropertyHolder.Value = nodes1;
+                                PropertyHolder.Value = value;
                                 this.UpdateValue();
                             }
                         }
