@@ -22,11 +22,11 @@ namespace torneTec.Visualization.PropertyGrid
             {
                 // Hosted controls that implement the provider interface get the property holder
                 // and grid before they are added.
-                IGridCellEditingControlProvider m_CustomControl = this.m_CustomControl as IGridCellEditingControlProvider;
-                if (m_CustomControl != null)
+                IGridCellEditingControlProvider controlProvider = this.m_CustomControl as IGridCellEditingControlProvider;
+                if (controlProvider != null)
                 {
-                    m_CustomControl.PropertyHolder = base.PropertyHolder;
-                    m_CustomControl.PropertyGridContainer = base.Core;
+                    controlProvider.PropertyHolder = base.PropertyHolder;
+                    controlProvider.PropertyGridContainer = base.Core;
                 }
                 base.Controls.Add(this.m_CustomControl);
                 this.m_CustomControl.Dock = DockStyle.Fill;
