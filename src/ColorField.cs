@@ -51,16 +51,16 @@ namespace torneTec.Visualization.PropertyGrid
 			SolidBrush sBrush = new SolidBrush(this.m_Color);
 			e.Graphics.FillRectangle(sBrush, m_Bounds);
 			sBrush.Dispose();
-			Pen hBrush = new Pen(Color.Gray);
-			Pen sbrush = new Pen(Color.Black);
+			Pen grayPen = new Pen(Color.Gray);
+			Pen blackPen = new Pen(Color.Black);
 			// Gray top and left edges with black bottom and right edges give a sunken bevel. The
 			// -1 keeps the lines inside the swatch.
-			e.Graphics.DrawLine(hBrush, new Point(m_Bounds.X, m_Bounds.Y), new Point(m_Bounds.X + m_Bounds.Width - 1, m_Bounds.Y));
-			e.Graphics.DrawLine(hBrush, new Point(m_Bounds.X, m_Bounds.Y), new Point(m_Bounds.X, m_Bounds.Y + m_Bounds.Height - 1));
-			e.Graphics.DrawLine(sbrush, new Point(m_Bounds.X + m_Bounds.Width - 1, m_Bounds.Y), new Point(m_Bounds.X + m_Bounds.Width - 1, m_Bounds.Y + m_Bounds.Height - 1));
-			e.Graphics.DrawLine(sbrush, new Point(m_Bounds.X , m_Bounds.Y + m_Bounds.Height - 1), new Point(m_Bounds.X + m_Bounds.Width - 1, m_Bounds.Y + m_Bounds.Height - 1));
-			hBrush.Dispose();
-			sbrush.Dispose();
+			e.Graphics.DrawLine(grayPen, new Point(m_Bounds.X, m_Bounds.Y), new Point(m_Bounds.X + m_Bounds.Width - 1, m_Bounds.Y));
+			e.Graphics.DrawLine(grayPen, new Point(m_Bounds.X, m_Bounds.Y), new Point(m_Bounds.X, m_Bounds.Y + m_Bounds.Height - 1));
+			e.Graphics.DrawLine(blackPen, new Point(m_Bounds.X + m_Bounds.Width - 1, m_Bounds.Y), new Point(m_Bounds.X + m_Bounds.Width - 1, m_Bounds.Y + m_Bounds.Height - 1));
+			e.Graphics.DrawLine(blackPen, new Point(m_Bounds.X , m_Bounds.Y + m_Bounds.Height - 1), new Point(m_Bounds.X + m_Bounds.Width - 1, m_Bounds.Y + m_Bounds.Height - 1));
+			grayPen.Dispose();
+			blackPen.Dispose();
 		}
 
 		/// <summary>
