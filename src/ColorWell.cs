@@ -299,7 +299,7 @@ namespace torneTec.Visualization.PropertyGrid
 					if(m_Colors[i].IsHit)
 					{
 						m_lastSelectedColor = m_Colors[i];
-						int calc = (int)i+value;
+						int calc = i+value;
 						if(calc > max-1)
 						{
 							m_OpenWellButton_MouseOver = true;
