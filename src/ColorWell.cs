@@ -299,15 +299,15 @@ namespace torneTec.Visualization.PropertyGrid
 					if(m_Colors[i].IsHit)
 					{
 						m_lastSelectedColor = m_Colors[i];
-						int calc = i+value;
-						if(calc > max-1)
+						int newIndex = i+value;
+						if(newIndex > max-1)
 						{
 							m_OpenWellButton_MouseOver = true;
 							m_Colors[i].IsHit = false;
 							found = true;
 							break;
 						}
-						else if(calc < 0)
+						else if(newIndex < 0)
 						{
 							m_SelectedButton_MouseOver = true;
 							m_Colors[i].IsHit = false;
