@@ -186,7 +186,7 @@ namespace torneTec.Visualization.PropertyGrid
 			{
 				if (propertyDescriptor.Converter != null)
 				{
-					PropertyDescriptorCollection x =
+					PropertyDescriptorCollection converterProperties =
 						propertyDescriptor.Converter.GetProperties(this.ReflectedObjects[0]);
 
 					PropertyDescriptor[] propertyDescriptors
@@ -205,21 +205,21 @@ namespace torneTec.Visualization.PropertyGrid
 						this, 
 						this.Core);
 					
-					if (x == null)
+					if (converterProperties == null)
 					{
-						PropertyContainer tempProp = new PropertyContainer(context);
+						PropertyContainer child = new PropertyContainer(context);
 						PropertyDescriptor selectedDescriptor = null;
-						interfaceDescriptors.TryGetValue(tempProp.Name, out selectedDescriptor);
-						tempProp.PropertyDescriptorFromInterface = selectedDescriptor;
-						this.propertyContainers.Add(tempProp);
+						interfaceDescriptors.TryGetValue(child.Name, out selectedDescriptor);
+						child.PropertyDescriptorFromInterface = selectedDescriptor;
+						this.propertyContainers.Add(child);
 					}
 					else
 					{
-						PropertyContainer expHolder = new PropertyContainer(context);
+						PropertyContainer child = new PropertyContainer(context);
 						PropertyDescriptor selectedDescriptor = null;
-						interfaceDescriptors.TryGetValue(expHolder.Name, out selectedDescriptor);
-						expHolder.PropertyDescriptorFromInterface = selectedDescriptor;
-						this.propertyContainers.Add(expHolder);
+						interfaceDescriptors.TryGetValue(child.Name, out selectedDescriptor);
+						child.PropertyDescriptorFromInterface = selectedDescriptor;
+						this.propertyContainers.Add(child);
 					}
 				}
 			}
