@@ -274,8 +274,7 @@ namespace torneTec.Visualization.PropertyGrid
 				}
 			}
 			
-			int ret = h1.DisplayName.CompareTo(h2.DisplayName);
-			return ret;
+			return h1.DisplayName.CompareTo(h2.DisplayName);
 		}
 
 		private void ReflectedObject_ListItemChanged(object sender, EventArgs e)
