@@ -32,9 +32,9 @@ namespace torneTec.Visualization.PropertyGrid
 			// last object that provides it. OnAddStateChanged and OnRemoveStateChanged combine
 			// them later.
 			foreach (object refItem in ReflectedObjects) {
-				INotifyListChanged inl = refItem as INotifyListChanged;
-				if (inl != null) {
-					inl.ListChanged += notifyListChanged_ListChanged;
+				INotifyListChanged notifyList = refItem as INotifyListChanged;
+				if (notifyList != null) {
+					notifyList.ListChanged += notifyListChanged_ListChanged;
 				}
 
 				// register for IProvideAddEx and IProvideRemoveEx
@@ -114,8 +114,8 @@ namespace torneTec.Visualization.PropertyGrid
 				if (IsMovingConfigurable) {
 					result = true;
 					foreach (object refItem in ReflectedObjects) {
-						IConfigurableSortableList tmp = refItem as IConfigurableSortableList;
-						if (!tmp.MoveDownEnabled) {
+						IConfigurableSortableList sortableList = refItem as IConfigurableSortableList;
+						if (!sortableList.MoveDownEnabled) {
 							result = false;
 						}
 					}
@@ -135,8 +135,8 @@ namespace torneTec.Visualization.PropertyGrid
 				if (IsMovingConfigurable) {
 					result = true;
 					foreach (object refItem in ReflectedObjects) {
-						IConfigurableSortableList tmp = refItem as IConfigurableSortableList;
-						if (!tmp.MoveUpEnabled) {
+						IConfigurableSortableList sortableList = refItem as IConfigurableSortableList;
+						if (!sortableList.MoveUpEnabled) {
 							result = false;
 						}
 					}
@@ -241,9 +241,9 @@ namespace torneTec.Visualization.PropertyGrid
 		public override void Dispose ()
 		{
 			foreach (object refItem in ReflectedObjects) {
-				INotifyListChanged inl = refItem as INotifyListChanged;
-				if (inl != null) {
-					inl.ListChanged -= new EventHandler (notifyListChanged_ListChanged);
+				INotifyListChanged notifyList = refItem as INotifyListChanged;
+				if (notifyList != null) {
+					notifyList.ListChanged -= new EventHandler (notifyListChanged_ListChanged);
 				}
 
 				// unregister from IProvideAddEx
@@ -335,10 +335,10 @@ namespace torneTec.Visualization.PropertyGrid
 			SortOrder order = null;
 
 			if (m_SortOrderAttributes != null) {
-				Attribute tmp = null;
-				m_SortOrderAttributes.TryGetValue (propertyName, out tmp);
-				if (tmp != null) {
-					order = tmp as SortOrder;
+				Attribute attribute = null;
+				m_SortOrderAttributes.TryGetValue (propertyName, out attribute);
+				if (attribute != null) {
+					order = attribute as SortOrder;
 				}
 			}
 
@@ -509,19 +509,19 @@ namespace torneTec.Visualization.PropertyGrid
 					// check here if element is browsable
 					bool isInVisible = false;
 					foreach (Attribute attribute in property.Attributes) {
-						BrowsableAttribute test = attribute as BrowsableAttribute;
+						BrowsableAttribute browsableAttribute = attribute as BrowsableAttribute;
 						// does the attribute contain a BrowsableAttribute?
 						// is it false?
-						if (test != null) {
-							if (test.Browsable == false) {
+						if (browsableAttribute != null) {
+							if (browsableAttribute.Browsable == false) {
 								isInVisible = true;
 							}
 						}
 						else {
 							// get the next attribute (which is from type data annotations)
-							PropertyDescriptor outValue = null;
-							allItems.TryGetValue (property.Name, out outValue);
-							if (outValue != null && outValue.IsBrowsable == false) {
+							PropertyDescriptor interfaceDescriptor = null;
+							allItems.TryGetValue (property.Name, out interfaceDescriptor);
+							if (interfaceDescriptor != null && interfaceDescriptor.IsBrowsable == false) {
 								isInVisible = true;
 							}
 						}
@@ -550,9 +550,9 @@ namespace torneTec.Visualization.PropertyGrid
 				// items give 3 rows.
 				int minCount = ((IPropertyGridBaseList)ReflectedObjects[0]).Count;
 				for (int i = 0; i < ReflectedObjects.Length; i++) {
-					int tesCount = ((IPropertyGridBaseList)ReflectedObjects[i]).Count;
-					if (tesCount < minCount) {
-						minCount = tesCount;
+					int listCount = ((IPropertyGridBaseList)ReflectedObjects[i]).Count;
+					if (listCount < minCount) {
+						minCount = listCount;
 					}
 				}
 
@@ -609,24 +609,24 @@ namespace torneTec.Visualization.PropertyGrid
 
 		private object GetItem (int reflectObjectIndex, int itemIndex)
 		{
-			object o = null;
+			object item = null;
 
-			IPropertyGridBaseList pgls = ReflectedObjects[reflectObjectIndex] as IPropertyGridBaseList;
+			IPropertyGridBaseList list = ReflectedObjects[reflectObjectIndex] as IPropertyGridBaseList;
 			// An index past the end of a list gives null instead of throwing.
-			if (pgls != null && pgls.Count > itemIndex) {
-				o = pgls.Item (itemIndex);
+			if (list != null && list.Count > itemIndex) {
+				item = list.Item (itemIndex);
 			}
 
-			return o;
+			return item;
 		}
 
 		private void UpdateTableProperties ()
 		{
 			// Capabilities are read from the first reflected object only and are assumed for all
 			// of them.
-			IPropertyGridBaseList item = ReflectedObjects[0] as IPropertyGridBaseList;
-			if (item != null) {
-				ListItemType = item.ListItemType;
+			IPropertyGridBaseList list = ReflectedObjects[0] as IPropertyGridBaseList;
+			if (list != null) {
+				ListItemType = list.ListItemType;
 
 				object value = ReflectedObjects[0];
 				IsSortable = value is IPropertyGridSortableList;
