@@ -115,7 +115,7 @@ namespace torneTec.Visualization.PropertyGrid
 				// unscrolled coordinates.
 				elementBounds.X = this.Description.Bounds.X + this.Description.Bounds.Width - offset;
 
-				int count = 1;
+				int anchorIndex = 1;
 				foreach (ValueElementView cell in this.Cells)
 				{
 					// Each separator anchor is taken as a width relative to the one before it, not
@@ -124,10 +124,10 @@ namespace torneTec.Visualization.PropertyGrid
 					cell.Bounds = new Rectangle(
 						elementBounds.X + 1,
 						elementBounds.Y, 
-						this.Table.Seperators.GetSeperatorPosition(count) - 1,
+						this.Table.Seperators.GetSeperatorPosition(anchorIndex) - 1,
 						this.Core.CellHeight - 1);
 					elementBounds.X = cell.Bounds.X + cell.Bounds.Width;
-					count++;
+					anchorIndex++;
 				}
 
 				// The row's own width grows to the right edge of the last cell, so it can differ
@@ -241,7 +241,7 @@ namespace torneTec.Visualization.PropertyGrid
 				tmpRect.Width += 1;
 				e.Graphics.DrawRectangle(SystemPens.Control, tmpRect);
 
-				int count = 0;
+				int columnIndex = 0;
 				foreach (ValueElementView cell in this.Cells)
 				{
 					if (cell == null)
@@ -273,14 +273,14 @@ namespace torneTec.Visualization.PropertyGrid
 
 							// The dashed border marks the selected column, but only on the
 							// selected row.
-							if (this.IsSelected && count == this.Table.SelectedColummIndex)
+							if (this.IsSelected && columnIndex == this.Table.SelectedColummIndex)
 							{
 								ControlPaint.DrawBorder(e.Graphics, cell.Bounds, SystemColors.ControlText, ButtonBorderStyle.Dashed);
 							}
 						}
 					}
 
-					count++;
+					columnIndex++;
 				}
 				
 				// The description is drawn last so it paints over any cell that scrolled
@@ -321,11 +321,11 @@ namespace torneTec.Visualization.PropertyGrid
 				new RowElementDescriptionView(new ElementViewContext(this.Core, this, this.Property));
 			this.Description.HasRemoveIcon = this.Table.Property.SupportsRemove;
 
-			foreach (PropertyContainer context in this.Property.Children)
+			foreach (PropertyContainer child in this.Property.Children)
 			{
-				if (context.IsBrowsable)
+				if (child.IsBrowsable)
 				{
-					ValueElementView view = this.Core.TypeFactory.CreateValueItem(this.Core, this, context);
+					ValueElementView view = this.Core.TypeFactory.CreateValueItem(this.Core, this, child);
 
 					view.ContextMenuRequired += this.cell_ContextMenuRequired;
 					view.MouseDown += this.cell_MouseDown;
@@ -627,11 +627,11 @@ namespace torneTec.Visualization.PropertyGrid
 						+ System.Math.Max(0, (cell.Bounds.X + cell.Bounds.Width) - this.Core.VisibleBounds.Width);
 				}
 
-				int newX = this.Description.Bounds.X + this.Description.Bounds.Width - cell.Bounds.X;
-				if (newX > 0)
+				int hiddenWidth = this.Description.Bounds.X + this.Description.Bounds.Width - cell.Bounds.X;
+				if (hiddenWidth > 0)
 				{
 					// The extra pixel makes up for the 1-pixel gap before each cell.
-					this.Table.ScrollBar.Value -= newX + 1;
+					this.Table.ScrollBar.Value -= hiddenWidth + 1;
 				}
 			}
 		}
