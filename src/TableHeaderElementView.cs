@@ -146,14 +146,14 @@ namespace torneTec.Visualization.PropertyGrid {
         protected virtual void DrawContent(PaintEventArgs e) {
             // Text is greyed while dependencies make the property read-only, matching the disabled
             // context menu and keys.
-            Brush fb = Table.Property.IsReadOnlyByDependencies
+            Brush textBrush = Table.Property.IsReadOnlyByDependencies
                 ? SystemBrushes.GrayText
                 : SystemBrushes.ControlText;
 
             e.Graphics.DrawString(
                 Text,
                 Table.Core.Font,
-                fb,
+                textBrush,
                 Bounds,
                 StringFormat);
             // Lines at the left and right edges separate adjacent columns; each stops one pixel
