@@ -190,10 +190,9 @@ namespace torneTec.Visualization.PropertyGrid
                 {
                     foreach (TableHeaderButtonView buttonView in this.ToolBarButtons)
                     {
-                        Rectangle bounds = this.Bounds;
                         // Only buttons fully inside the header are drawn, so empty bounds from
                         // narrow layouts stay hidden.
-                        if (bounds.Contains(buttonView.Bounds))
+                        if (this.Bounds.Contains(buttonView.Bounds))
                             buttonView.Draw(e);
                     }
                 }
