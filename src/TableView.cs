@@ -64,26 +64,26 @@ namespace torneTec.Visualization.PropertyGrid {
 
                 // Header cells sit inside a one-pixel border on the top and left, clamped so Y
                 // never goes negative.
-                Rectangle oldBounds = value;
-                oldBounds.Y += 1;
-                oldBounds.Height -= 1;
+                Rectangle headerBounds = value;
+                headerBounds.Y += 1;
+                headerBounds.Height -= 1;
 
-                oldBounds.X += 1;
-                oldBounds.Width -= 1;
+                headerBounds.X += 1;
+                headerBounds.Width -= 1;
 
-                if (oldBounds.Y < 0)
-                    oldBounds.Y = 0;
+                if (headerBounds.Y < 0)
+                    headerBounds.Y = 0;
 
                 if (IsExpanded) {
-                    int helper = 0;
+                    int columnIndex = 0;
                     int width;
                     foreach (TableHeaderElementView cell in HeaderCells) {
                         // Each separator position is used as that column's width; columns are laid
                         // out left to right with widths accumulating in X.
-                        width = Seperators.GetSeperatorPosition(helper);
+                        width = Seperators.GetSeperatorPosition(columnIndex);
 
-                        oldBounds.Height = Core.CellHeight - 1;
-                        oldBounds.Width = width;
+                        headerBounds.Height = Core.CellHeight - 1;
+                        headerBounds.Width = width;
 
                         // The name column is never shifted by scrolling, so it stays pinned while
                         // the other columns scroll beneath it.
@@ -91,21 +91,21 @@ namespace torneTec.Visualization.PropertyGrid {
                             // When there are no member columns, the name header stretches to the
                             // right edge of the visible area.
                             if (HeaderCells.Count == 1) {
-                                cell.Bounds = new Rectangle(oldBounds.X, oldBounds.Y, Core.VisibleBounds.Width - oldBounds.X, oldBounds.Height);
+                                cell.Bounds = new Rectangle(headerBounds.X, headerBounds.Y, Core.VisibleBounds.Width - headerBounds.X, headerBounds.Height);
                             } else {
-                                cell.Bounds = new Rectangle(oldBounds.X, oldBounds.Y, oldBounds.Width, oldBounds.Height);
+                                cell.Bounds = new Rectangle(headerBounds.X, headerBounds.Y, headerBounds.Width, headerBounds.Height);
                             }
                         }
                         else {
-                            cell.Bounds = new Rectangle(oldBounds.X - horizontalScrollOffset, oldBounds.Y, oldBounds.Width, oldBounds.Height);
+                            cell.Bounds = new Rectangle(headerBounds.X - horizontalScrollOffset, headerBounds.Y, headerBounds.Width, headerBounds.Height);
                         }
-                        oldBounds.X += width;
-                        ++helper;
+                        headerBounds.X += width;
+                        ++columnIndex;
                     }
                 } else if (HeaderCells.Count > 0) {
                     // While collapsed only the name header is placed, and it takes the whole inner
                     // bounds.
-                    HeaderCells[0].Bounds = oldBounds;
+                    HeaderCells[0].Bounds = headerBounds;
                 }
 
                 Rectangle newBounds = value;
@@ -138,7 +138,7 @@ namespace torneTec.Visualization.PropertyGrid {
                     newBounds.Height += Core.CellHeight;
 
                 int wholewidth;
-                Rectangle cellRect;
+                Rectangle lastRowBounds;
 
                 // The scroll bar is only considered when the table is expanded, has rows and has
                 // at least one member column besides the name column.
@@ -147,17 +147,17 @@ namespace torneTec.Visualization.PropertyGrid {
                     // for that first pass.
                     Rectangle compareBounds = (Rectangle)Bounds;
                     if (compareBounds.Width != 0) {
-                        cellRect = Childs[Childs.Count - 1].Bounds;
-                        Rectangle hBounds = ((RowElementView)Childs[0]).Description.Bounds;
-                        Rectangle cBounds = Rectangle.Empty;
+                        lastRowBounds = Childs[Childs.Count - 1].Bounds;
+                        Rectangle descriptionBounds = ((RowElementView)Childs[0]).Description.Bounds;
+                        Rectangle firstCellBounds = Rectangle.Empty;
                         if (((RowElementView)Childs[0]).Cells.Count > 0)
-                            cBounds = ((RowElementView)Childs[0]).Cells[0].Bounds;
+                            firstCellBounds = ((RowElementView)Childs[0]).Cells[0].Bounds;
                         // Additional width is the gap between the right edge of the row
                         // description and the first data cell. For example, a description at X 10
                         // with width 100 and a first cell at X 105 gives 10 + 100 + 1 - 105 = 6.
-                        int additionalwidth = hBounds.X + hBounds.Width + 1 - cBounds.X;
-                        if (cellRect.Width != 0) {
-                            wholewidth = cellRect.Width + cellRect.X + additionalwidth;
+                        int additionalwidth = descriptionBounds.X + descriptionBounds.Width + 1 - firstCellBounds.X;
+                        if (lastRowBounds.Width != 0) {
+                            wholewidth = lastRowBounds.Width + lastRowBounds.X + additionalwidth;
                             // Adding the offset back gives the unscrolled content width; the bar
                             // is needed when that exceeds the visible width.
                             if (wholewidth + horizontalScrollOffset > Core.VisibleBounds.Width) {
@@ -177,11 +177,11 @@ namespace torneTec.Visualization.PropertyGrid {
                                 // is still on screen, the bar is pinned to the bottom of the
                                 // client area so it stays reachable.
                                 if (Core.ClientRectangle.Height < barrect.Y + Core.CellHeight) {
-                                    Rectangle hr = newBounds;
-                                    hr.Y += (Core.CellHeight * 2);
-                                    hr.Height -= (Core.CellHeight * 2);
+                                    Rectangle bodyBounds = newBounds;
+                                    bodyBounds.Y += (Core.CellHeight * 2);
+                                    bodyBounds.Height -= (Core.CellHeight * 2);
 
-                                    if (hr.IntersectsWith(Core.ClientRectangle)) {
+                                    if (bodyBounds.IntersectsWith(Core.ClientRectangle)) {
                                         barrect.Y = Core.ClientRectangle.Height - barrect.Height;
                                     }
                                 }
@@ -212,10 +212,10 @@ namespace torneTec.Visualization.PropertyGrid {
                                         // right, clamped to the bar's range. For example, an
                                         // offset of 200, a visible width of 500 and a whole width
                                         // of 600 gives 200 + (600 - 700) = 100.
-                                        int htmp = horizontalScrollOffset + Core.VisibleBounds.Width;
-                                        if (wholewidth < htmp - 1) {
-                                            int nval = horizontalScrollOffset + (wholewidth - htmp);
-                                            ScrollBar.Value = Math.Min(ScrollBar.Maximum, Math.Max(ScrollBar.Minimum, nval));
+                                        int visibleEnd = horizontalScrollOffset + Core.VisibleBounds.Width;
+                                        if (wholewidth < visibleEnd - 1) {
+                                            int newValue = horizontalScrollOffset + (wholewidth - visibleEnd);
+                                            ScrollBar.Value = Math.Min(ScrollBar.Maximum, Math.Max(ScrollBar.Minimum, newValue));
                                         }
                                     }
                                 }
@@ -376,15 +376,15 @@ namespace torneTec.Visualization.PropertyGrid {
             HeaderCells[0].Draw(e);
 
             if (IsExpanded && Childs.Count > 0) {
-                Rectangle fr = Childs[0].Bounds;
-                int rcellwidth = fr.Width + Childs[0].Bounds.X;
+                Rectangle firstRowBounds = Childs[0].Bounds;
+                int rowsRight = firstRowBounds.Width + Childs[0].Bounds.X;
                 // The area right of the last column is filled with the background color so
                 // leftovers from scrolled content are erased.
-                if (rcellwidth < Core.VisibleBounds.Width) {
-                    Rectangle r6 = new Rectangle(rcellwidth + 1, Bounds.Y, Core.VisibleBounds.Width - 1 - rcellwidth, Bounds.Height);
-                    SolidBrush r7 = new SolidBrush(Core.BackColor);
-                    e.Graphics.FillRectangle(r7, r6);
-                    r7.Dispose();
+                if (rowsRight < Core.VisibleBounds.Width) {
+                    Rectangle rightArea = new Rectangle(rowsRight + 1, Bounds.Y, Core.VisibleBounds.Width - 1 - rowsRight, Bounds.Height);
+                    SolidBrush brush = new SolidBrush(Core.BackColor);
+                    e.Graphics.FillRectangle(brush, rightArea);
+                    brush.Dispose();
                 }
             }
             e.Graphics.DrawRectangle(SystemPens.Control, Bounds);
@@ -530,24 +530,24 @@ namespace torneTec.Visualization.PropertyGrid {
             if (Bounds.Contains(x, y)) {
                 me = this;
 
-                ElementView e;
+                ElementView headerHit;
 
                 // Header cells take precedence over rows in hit testing.
                 foreach (TableHeaderElementView cell in HeaderCells) {
-                    e = cell.QueryHitPoint(x, y);
-                    if (e != null) {
-                        me = e;
+                    headerHit = cell.QueryHitPoint(x, y);
+                    if (headerHit != null) {
+                        me = headerHit;
                         break;
                     }
                 }
 
                 if ((Object)me == this) {
-                    ElementView e2;
+                    ElementView rowHit;
 
                     foreach (RowElementView row in Childs) {
-                        e2 = row.QueryHitPoint(x, y);
-                        if (e2 != null) {
-                            me = e2;
+                        rowHit = row.QueryHitPoint(x, y);
+                        if (rowHit != null) {
+                            me = rowHit;
                             break;
                         }
                     }
@@ -677,7 +677,7 @@ namespace torneTec.Visualization.PropertyGrid {
                 };
             HeaderCells.Add(tableDisplayNameHeaderElement);
 
-            Size msize = TextRenderer.MeasureText(Property.DisplayName, Core.Font);
+            Size nameSize = TextRenderer.MeasureText(Property.DisplayName, Core.Font);
             int width = 0;
 
             // The name column is 60 pixels wider than the configured or measured width; a stored
@@ -685,16 +685,16 @@ namespace torneTec.Visualization.PropertyGrid {
             if (Property.RowDescriptionDefaultWidth != 0)
                 width = Property.RowDescriptionDefaultWidth + 60;
             else
-                width = msize.Width + 60;
+                width = nameSize.Width + 60;
 
             Core.SeperatorRegionStorage.TryGetInfo(Property.ListItemType, 0, ref width);
             Seperators.SetSeperatorPositionRelative(0, width);
 
-            int helper = 1;
+            int columnIndex = 1;
             PropertyDescriptor propertyDescriptor;
             int? sortOrderID;
             string headerString;
-            ElementViewContext valuecontext;
+            ElementViewContext headerContext;
             TableHeaderElementView headerView;
 
             for (int i = 0; i < Property.ListMemberPropertyDescriptors.Count; i++) {
@@ -712,14 +712,14 @@ namespace torneTec.Visualization.PropertyGrid {
                     if (propertyDescriptor.DisplayName != null && propertyDescriptor.DisplayName != propertyDescriptor.Name && propertyDescriptor.DisplayName != string.Empty) {
                         headerString = propertyDescriptor.DisplayName;
                     }
-                    valuecontext = new ElementViewContext(
+                    headerContext = new ElementViewContext(
                         Core,
                         this,
                         Property);
                     headerView = new TableHeaderElementView(
-                        valuecontext,
+                        headerContext,
                         headerString,
-                        helper) {
+                        columnIndex) {
                             Description = propertyDescriptor.Description,
                             SortOrderID = sortOrderID,
                         };
@@ -728,15 +728,15 @@ namespace torneTec.Visualization.PropertyGrid {
 
                     // The default width is measured from DisplayName, even if HeaderText supplied
                     // the shown text.
-                    Size hsize = TextRenderer.MeasureText(propertyDescriptor.DisplayName, Core.Font);
+                    Size displayNameSize = TextRenderer.MeasureText(propertyDescriptor.DisplayName, Core.Font);
                     int defaultwidth = Property.GetDefaultWidth(propertyDescriptor.Name);
 
                     // -1 means no configured width, so the text width plus 4 pixels is used.
                     if (defaultwidth == -1) {
-                        defaultwidth = hsize.Width + 4;
+                        defaultwidth = displayNameSize.Width + 4;
                     }
                     headerView.DefaultWidth = defaultwidth;
-                    ++helper;
+                    ++columnIndex;
                 }
             }
 
@@ -744,34 +744,34 @@ namespace torneTec.Visualization.PropertyGrid {
             // displayed order.
             HeaderCells.Sort();
 
-            helper = 0;
+            columnIndex = 0;
             // Index 0 is skipped because the name column was sized above.
             foreach (TableHeaderElementView header in HeaderCells) {
-                if (helper != 0) {
+                if (columnIndex != 0) {
                     width = header.DefaultWidth;
-                    Core.SeperatorRegionStorage.TryGetInfo(Property.ListItemType, helper, ref width);
-                    Seperators.SetSeperatorPositionRelative(helper, width);
+                    Core.SeperatorRegionStorage.TryGetInfo(Property.ListItemType, columnIndex, ref width);
+                    Seperators.SetSeperatorPositionRelative(columnIndex, width);
                 }
 
-                ++helper;
+                ++columnIndex;
             }
 
-            RowElementView r;
+            RowElementView row;
             int index = 0;
-            foreach (RowPropertyContainer rowp in Property.Rows) {
+            foreach (RowPropertyContainer rowProperty in Property.Rows) {
                 context = new ElementViewContext(
                     Core,
                     this,
-                    rowp);
-                r = new RowElementView(context, index);
-                Childs.Add(r);
+                    rowProperty);
+                row = new RowElementView(context, index);
+                Childs.Add(row);
                 // Rows are linked as a doubly linked sibling chain for navigation.
                 if (index == 0) {
-                    r.PrevSibling = null;
+                    row.PrevSibling = null;
                 }
                 else {
-                    r.PrevSibling = Childs[index - 1];
-                    Childs[index - 1].NextSibling = r;
+                    row.PrevSibling = Childs[index - 1];
+                    Childs[index - 1].NextSibling = row;
                 }
                 ++index;
             }
