@@ -145,8 +145,7 @@ namespace torneTec.Visualization.PropertyGrid {
                 if (Childs.Count > 0 && IsExpanded && HeaderCells.Count != 1) {
                     // A zero width means the bounds have never been assigned, so layout is skipped
                     // for that first pass.
-                    Rectangle compareBounds = (Rectangle)Bounds;
-                    if (compareBounds.Width != 0) {
+                    if (Bounds.Width != 0) {
                         lastRowBounds = Childs[Childs.Count - 1].Bounds;
                         Rectangle descriptionBounds = ((RowElementView)Childs[0]).Description.Bounds;
                         Rectangle firstCellBounds = Rectangle.Empty;
