@@ -578,7 +578,7 @@ namespace PropertyGrid.Tests
 			TagOwner owner = new TagOwner();
 			using (TestHost host = new TestHost(owner, 400, 400))
 			{
-				TablePropertyHolder table = (TablePropertyHolder)Items(host.Core.RootItem).OfType<Table>().Single().Property;
+				TablePropertyHolder table = Items(host.Core.RootItem).OfType<Table>().Single().Property;
 				List<string> log = new List<string>();
 				host.Grid.PropertyValueChanged += (sender, e) => log.Add(e.PropertyName);
 				table.ListChanged += delegate { log.Add("list " + table.Rows.Count); };
