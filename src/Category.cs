@@ -4,12 +4,12 @@ using System.Windows.Forms;
 namespace torneTec.Visualization.PropertyGrid
 {
     /// <summary>
-    /// Event data that carries a dirty flag, exposed as Bool.
+    /// Event data that carries a dirty flag, exposed as IsDirty.
     /// </summary>
     internal class DirtyStateEventArgs : System.EventArgs
     {
         private bool m_IsDirty;
-        public bool Bool
+        public bool IsDirty
         {
             get
             {

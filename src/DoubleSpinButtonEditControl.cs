@@ -291,7 +291,7 @@ namespace torneTec.Visualization.PropertyGrid
 		{
 			if(m_NumericUpDown != null)
 			{
-				if(eventArgs.Bool)
+				if(eventArgs.IsDirty)
 					m_NumericUpDown.SetDisabled(true);
 				else
 					m_NumericUpDown.SetDisabled(false);

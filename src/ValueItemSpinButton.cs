@@ -98,7 +98,7 @@ namespace torneTec.Visualization.PropertyGrid
         {
             if (m_DummyButton != null)
             {
-                if (eventArgs.Bool == true)
+                if (eventArgs.IsDirty == true)
                 {
                     m_DummyButton.SetDisabled(true);
                 }
