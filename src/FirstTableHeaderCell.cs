@@ -41,7 +41,7 @@ namespace torneTec.Visualization.PropertyGrid
                 m_NewButton = new TableHeaderButton(this, new System.Drawing.Bitmap(Resources.NewItem, 16, 16));
                 m_NewButton.ButtonState = table.Property.IsAddPossible ? TableHeaderButtonState.Normal : TableHeaderButtonState.Disabled;
                 m_NewButton.Description = Resources.DESCRIPTION_ADD_BUTTON;
-                m_NewButton.MouseUp += new MouseEventHandler(m_NewButton_MouseDown);
+                m_NewButton.MouseUp += new MouseEventHandler(m_NewButton_MouseUp);
                 m_ToolBarButtons.Add(m_NewButton);
             }
             if (table.Property.IsSortable)
@@ -56,8 +56,8 @@ namespace torneTec.Visualization.PropertyGrid
                 m_MoveUpButton.ButtonState = TableHeaderButtonState.Disabled;
                 m_ToolBarButtons.Add(m_MoveDownButton);
                 m_ToolBarButtons.Add(m_MoveUpButton);
-                m_MoveUpButton.MouseUp += new MouseEventHandler(MoveUpButton_MouseDown);
-                m_MoveDownButton.MouseUp += new MouseEventHandler(MoveDownButton_MouseDown);
+                m_MoveUpButton.MouseUp += new MouseEventHandler(MoveUpButton_MouseUp);
+                m_MoveDownButton.MouseUp += new MouseEventHandler(MoveDownButton_MouseUp);
             }
             // Removed again in Dispose; Core outlives the cells it creates.
             Core.ItemSelected += new System.EventHandler(Core_ItemSelected);
@@ -72,7 +72,7 @@ namespace torneTec.Visualization.PropertyGrid
             }
         }
 
-        private void MoveDownButton_MouseDown(object sender, MouseEventArgs e)
+        private void MoveDownButton_MouseUp(object sender, MouseEventArgs e)
         {
             // m_LastSelectedItem keeps the last row of this table that was selected, so the button
             // acts on that row even after another item takes the selection.
@@ -82,7 +82,7 @@ namespace torneTec.Visualization.PropertyGrid
             }
         }
 
-        private void MoveUpButton_MouseDown(object sender, MouseEventArgs e)
+        private void MoveUpButton_MouseUp(object sender, MouseEventArgs e)
         {
             if (m_LastSelectedItem is Row)
             {
@@ -90,7 +90,7 @@ namespace torneTec.Visualization.PropertyGrid
             }
         }
 
-        private void m_NewButton_MouseDown(object sender, MouseEventArgs e)
+        private void m_NewButton_MouseUp(object sender, MouseEventArgs e)
         {
             // The new item is assumed to be appended, so it becomes the last child row.
             OwningTable.AddNewItem();
@@ -255,11 +255,11 @@ namespace torneTec.Visualization.PropertyGrid
             OwningTable.Property.AddStateChanged -=new System.EventHandler(OnStateChanged);
             Core.ItemSelected -= new System.EventHandler(Core_ItemSelected);
             if(m_NewButton!=null)
-            m_NewButton.MouseUp -= new MouseEventHandler(m_NewButton_MouseDown);
+            m_NewButton.MouseUp -= new MouseEventHandler(m_NewButton_MouseUp);
             if (m_MoveUpButton != null)
-            m_MoveUpButton.MouseUp -= new MouseEventHandler(MoveUpButton_MouseDown);
+            m_MoveUpButton.MouseUp -= new MouseEventHandler(MoveUpButton_MouseUp);
             if (m_MoveDownButton != null)
-            m_MoveDownButton.MouseUp -= new MouseEventHandler(MoveDownButton_MouseDown);
+            m_MoveDownButton.MouseUp -= new MouseEventHandler(MoveDownButton_MouseUp);
             base.Dispose();
         }
 

@@ -45,7 +45,7 @@ namespace torneTec.Visualization.PropertyGrid
                         // OnAddStateChanged keeps it current.
                         m_NewButton.ButtonState = tableView.Property.IsAddPossible ? TableHeaderButtonState.Normal : TableHeaderButtonState.Disabled;
                         m_NewButton.Description = torneTec.Visualization.PropertyGrid.Properties.Resources.DESCRIPTION_ADD_BUTTON;
-                        m_NewButton.MouseUp += m_NewButton_MouseDown;
+                        m_NewButton.MouseUp += m_NewButton_MouseUp;
                         this.m_ToolBarButtons.Add(m_NewButton);
                     }
                     if (tableView.Property.IsSortable)
@@ -63,8 +63,8 @@ namespace torneTec.Visualization.PropertyGrid
                         // right.
                         this.m_ToolBarButtons.Add(m_MoveDownButton);
                         this.m_ToolBarButtons.Add(m_MoveUpButton);
-                        m_MoveUpButton.MouseUp += MoveUpButton_MouseDown;
-                        m_MoveDownButton.MouseUp += MoveDownButton_MouseDown;
+                        m_MoveUpButton.MouseUp += MoveUpButton_MouseUp;
+                        m_MoveDownButton.MouseUp += MoveDownButton_MouseUp;
                     }
                     Core.ItemSelected += Core_ItemSelected;
                 }
@@ -124,11 +124,11 @@ namespace torneTec.Visualization.PropertyGrid
             Table.Property.AddStateChanged -= OnAddStateChanged;
             Core.ItemSelected -= Core_ItemSelected;
             if (m_NewButton != null)
-                m_NewButton.MouseUp -= m_NewButton_MouseDown;
+                m_NewButton.MouseUp -= m_NewButton_MouseUp;
             if (m_MoveUpButton != null)
-                m_MoveUpButton.MouseUp -= MoveUpButton_MouseDown;
+                m_MoveUpButton.MouseUp -= MoveUpButton_MouseUp;
             if (m_MoveDownButton != null)
-                m_MoveDownButton.MouseUp -= MoveDownButton_MouseDown;
+                m_MoveDownButton.MouseUp -= MoveDownButton_MouseUp;
             base.Dispose();
         }
 
@@ -246,7 +246,7 @@ namespace torneTec.Visualization.PropertyGrid
             }
         }
 
-        private void MoveDownButton_MouseDown(object sender, MouseEventArgs e)
+        private void MoveDownButton_MouseUp(object sender, MouseEventArgs e)
         {
             // Moves use the last remembered row, which stays set after the selection moves
             // elsewhere.
@@ -254,7 +254,7 @@ namespace torneTec.Visualization.PropertyGrid
                 this.Table.MoveDown((m_LastSelectedItem as RowElementView).Index);
         }
 
-        private void MoveUpButton_MouseDown(object sender, MouseEventArgs e)
+        private void MoveUpButton_MouseUp(object sender, MouseEventArgs e)
         {
             if (m_LastSelectedItem is RowElementView)
                 this.Table.MoveUp((m_LastSelectedItem as RowElementView).Index);
@@ -266,7 +266,7 @@ namespace torneTec.Visualization.PropertyGrid
                 m_NewButton.ButtonState = Table.Property.IsAddPossible ? TableHeaderButtonState.Normal : TableHeaderButtonState.Disabled;
         }
 
-        private void m_NewButton_MouseDown(object sender, MouseEventArgs e)
+        private void m_NewButton_MouseUp(object sender, MouseEventArgs e)
         {
             // The whole core is repainted because adding a row changes the layout below the
             // header.
