@@ -146,7 +146,7 @@ namespace torneTec.Visualization.PropertyGrid
 		{
 			// Marking Enter and Escape handled stops the text box from beeping; KeyDown does the
 			// commit or cancel.
-			if(e.KeyChar == (char) 13 || e.KeyChar == (char) 27)
+			if(e.KeyChar == (char)Keys.Return || e.KeyChar == (char)Keys.Escape)
 				e.Handled = true;
 
 			//Peform a check to see if we can enter this character.

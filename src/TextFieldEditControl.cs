@@ -54,7 +54,7 @@ namespace torneTec.Visualization.PropertyGrid
         /// <param name="e">event args</param>
         private void OnTextBoxKeyPress(object sender, KeyPressEventArgs e)
         {
-            if (e.KeyChar == '\r' || e.KeyChar == 0x1b)
+            if (e.KeyChar == '\r' || e.KeyChar == (char)Keys.Escape)
             {
                 e.Handled = true;
             }

@@ -156,7 +156,7 @@ namespace torneTec.Visualization.PropertyGrid
         {
             // Enter and Escape are swallowed so the textbox does not beep or insert them; the grid
             // handles them through key down.
-            if (e.KeyChar == '\r' || e.KeyChar == 0x1b)
+            if (e.KeyChar == '\r' || e.KeyChar == (char)Keys.Escape)
             {
                 e.Handled = true;
             }
