@@ -259,8 +259,7 @@ namespace torneTec.Visualization.PropertyGrid
             Rectangle r = new Rectangle(rowRectangle.X, Bounds.Y, Bounds.Width, Core.CellHeight);
 
 
-            Rectangle bounds = Bounds;
-            Rectangle glyphBounds = new Rectangle(bounds.X + 6, Bounds.Y + 5, 10, 10);
+            Rectangle glyphBounds = new Rectangle(Bounds.X + 6, Bounds.Y + 5, 10, 10);
 
             // A double click on the glyph is excluded because the two single clicks before it
             // already toggled the category.

@@ -535,9 +535,7 @@ namespace torneTec.Visualization.PropertyGrid
 
 			if (ContextMenuRequired != null) 
 			{
-				// The returned object is cast to ContextMenuStrip, so a handler returning another
-				// type throws InvalidCastException.
-				strip = (ContextMenuStrip)(ContextMenuRequired(this, new ContextMenuRequiredEventArgs(p)));
+				strip = ContextMenuRequired(this, new ContextMenuRequiredEventArgs(p));
 			}
 			return(strip);
 		}
