@@ -158,7 +158,6 @@ namespace torneTec.Visualization.PropertyGrid
             // skipped when the table property forbids removal.
             if (this.RemoveIconBound.Contains(e.X, e.Y) == true && this.OwningRow.OwningTable.Property.IsRemovePossible == true)
             {
-                int index = this.OwningRow.Index;
                 Table table = this.OwningRow.OwningItem as Table;
                 if (table != null)
                     table.RemoveItem(this.OwningRow);

@@ -33,8 +33,6 @@ namespace torneTec.Visualization.PropertyGrid
             {
                 checkBoxBounds = new Rectangle(this.Bounds.X + 2, this.Bounds.Y + ((this.Bounds.Height - this.m_DefaultCheckBoxSize) / 2) + 1, this.m_DefaultCheckBoxSize, this.m_DefaultCheckBoxSize);
             }
-            Rectangle r = this.Bounds;
-            r.X += this.m_DefaultCheckBoxSize + 5;
             // Drawing is skipped entirely when the cell is narrower than the box plus a two pixel
             // margin.
             if (this.Bounds.Width >= (checkBoxBounds.Width + 2))

@@ -55,13 +55,12 @@ namespace torneTec.Visualization.PropertyGrid
 			}
 			else
 			{
-				Rectangle r = Bounds;
 				if (Property.UITypeEditorPaintSupported)
 				{
                     Rectangle paintRectangle = Bounds;
                     // Bounds are already scrolled (Core lays items out at -VerticalScrollOffset),
                     // so the editor preview uses them unchanged, like the text rectangles below.
-					r = DrawUIType(e.Graphics, paintRectangle);
+					DrawUIType(e.Graphics, paintRectangle);
 				}
 
 				if( Property.Value != null)
@@ -167,8 +166,6 @@ namespace torneTec.Visualization.PropertyGrid
 			}
 			else if (Property.UITypeEditorEditStyle == UITypeEditorEditStyle.Modal)
 			{
-				Size sizeRect = TextRenderer.MeasureText("...", Core.Font);
-					
 				if (Application.RenderWithVisualStyles)
 				{
 					switch (CurrentComboBoxState)
