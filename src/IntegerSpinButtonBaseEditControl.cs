@@ -709,7 +709,7 @@ namespace torneTec.Visualization.PropertyGrid
         }
 
 
-        protected string Text
+        protected new string Text
         {
             get
             {

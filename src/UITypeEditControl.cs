@@ -886,7 +886,7 @@ namespace torneTec.Visualization.PropertyGrid
 		/// </summary>
 		/// <param name="serviceType">the type of interface</param>
 		/// <returns>Service implementation</returns>
-		public object GetService(Type serviceType)
+		public new object GetService(Type serviceType)
 		{
 			return ((IServiceProvider)this.Core).GetService(serviceType);
 		}
